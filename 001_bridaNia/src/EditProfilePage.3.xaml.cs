@@ -1,0 +1,94 @@
+using System;
+using bridaNia.Api.Models;
+using bridaNia.Helpers;
+using Xamarin.Forms;
+
+namespace bridaNia
+{
+    public partial class EditProfilePage : ContentPage
+    {
+        protected override async void OnAppearing()
+        {
+            try
+            {
+                var user = UserMethods.GetCurrentUser();
+                // Each appearance resets the page to the primary profile, so a dependent chosen
+                // earlier is not kept after navigating away.
+                _profileType = ProfileType.Primary;
+                entryRegistrationName.Text = user.Name;
+                entryRegistrationSurname.Text = user.Surname;
+                entryRegistrationEmail.Text = user.Email;
+                // DateOfBirth is nullable; Value throws when it is missing, and the empty catch
+                // then leaves the remaining fields unset.
+                dobPicker.Date = user.DateOfBirth.Value;
+                genderPicker.SelectedItem = user.Gender;
+                entryRegistrationEmail.Opacity = 0.5;
+                entryRegistrationEmail.IsEnabled = false;
+                dobPicker.TextColor = Color.Black;
+                genderPicker.TextColor = Color.Black;
+
+                // SubProfiles counts the dependents; adding one for the primary profile means the
+                // button is live only when at least one dependent exists, e.g. 2 dependents give 3
+                // profiles.
+                if (user.SubProfiles.Count + 1 > 1)
+                {
+                    Button_SwitchProfile.Text = "Choose Profile";
+                    Button_SwitchProfile.IsEnabled = true;
+                    Button_SwitchProfile.Opacity = 1;
+                }
+                else
+                {
+                    Button_SwitchProfile.Text = "Switch Profiles";
+                    Button_SwitchProfile.IsEnabled = false;
+                    // Opacity 0 together with IsEnabled false hides the button and blocks taps
+                    // while it keeps its layout space.
+                    Button_SwitchProfile.Opacity = 0;
+                }
+                Label_PrimaryHeading.Text = "YOUR PRIMARY PROFILE";
+                UpdateName();
+               SwitchProfileImageTo(user.Avatar);
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        private async void SwitchProfileToSubUser(SubProfile subUser)
+        {
+            try
+            {
+                var user = UserMethods.GetCurrentUser();
+                // Fields are read from _selectedSubProfile, not the subUser argument, so that
+                // field must be set before this is called.
+                entryRegistrationName.Text = _selectedSubProfile.Name;
+                entryRegistrationSurname.Text = _selectedSubProfile.Surname;
+                // Dependents show the primary user's email, kept read-only.
+                entryRegistrationEmail.Text = user.Email;
+                dobPicker.Date = _selectedSubProfile.DateOfBirth.Value;
+                genderPicker.SelectedItem = _selectedSubProfile.Gender;
+                entryRegistrationEmail.Opacity = 1;
+                dobPicker.TextColor = Color.Black;
+                genderPicker.TextColor = Color.Black;
+                Button_SwitchProfile.Text = "Choose Profile";
+                Button_SwitchProfile.IsEnabled = true;
+                Button_SwitchProfile.Opacity = 1;
+                entryRegistrationEmail.Opacity = 0.5;
+                entryRegistrationEmail.IsEnabled = false;
+                UpdateName();
+                SwitchProfileImageTo(_selectedSubProfile.Avatar);
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+        private async void SwitchProfileImageTo(string url)
+        {
+            try
+            {
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+    }
+}

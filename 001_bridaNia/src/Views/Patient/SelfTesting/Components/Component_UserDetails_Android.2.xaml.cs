@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace bridaNia.Views.Patient.SelfTesting.Components
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Component_UserDetails_Android : ContentView
+    {
+        public Component_UserDetails_Android()
+        {
+            // Named controls such as entryPassportAndroid stay null until InitializeComponent has
+            // run.
+            InitializeComponent();
+        }
+    }
+}

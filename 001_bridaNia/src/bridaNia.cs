@@ -1,0 +1,48 @@
+using System.Net.Http;
+using Acr.UserDialogs;
+using bridaNia.Api.Models;
+using bridaNia.ChatHub;
+using bridaNia.Services;
+using bridaNia.ViewModels;
+using bridaNia.Views.Appointments;
+using bridaNia.Views.ConsultationPages;
+using bridaNia.Views.Onboarding;
+using bridaNia.Views.Popups;
+using bridaNia.Views.Programs;
+using Newtonsoft.Json;
+using Plugin.FirebasePushNotification;
+using Plugin.XamarinFormsSaveOpenPDFPackage;
+using PropertyChanged;
+using Refit;
+using Syncfusion.Licensing;
+using Syncfusion.SfPdfViewer.XForms;
+using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
+using TabbedPage = bridaNia.Views.Base.TabbedPage;
+using Xamarin.Essentials;
+using Plugin.LatestVersion;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
+using Application = Xamarin.Forms.Application;
+using Serilog;
+
+namespace bridaNia
+{
+    /// <summary>
+    /// iPhone has value 0, so it is also default(PhoneType).
+    /// </summary>
+    public enum PhoneType
+    {
+        iPhone,
+        iPhoneX,
+        iPhone11
+    }
+    /// <summary>
+    /// Numbered from 1, so an uninitialised value (0) matches neither User nor Doctor.
+    /// </summary>
+    public enum MobileAppType
+    {
+        User = 1,
+        Doctor = 2
+    }
+
+}
