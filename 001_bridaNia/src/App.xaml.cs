@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.Xaml;
 
 using System.Linq;

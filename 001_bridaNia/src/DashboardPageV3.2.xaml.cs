@@ -12,6 +12,8 @@ using Plugin.Media;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
+using DeviceType = Xamarin.Essentials.DeviceType;
 using Xamarin.Forms.PlatformConfiguration;
 
 namespace bridaNia
@@ -124,32 +126,31 @@ namespace bridaNia
                 OpenSelfTestingAsync("Configuring Self-Test");
             });
 
-            // These handlers cast Parent.Parent.Parent, so they expect the page three levels below
-            // the MasterDetailPage.
+            // These handlers close the flyout the same way, through Parent.Parent.
             MessagingCenter.Subscribe<MainMenuPage>(this, "OrderKit", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent.Parent)).IsPresented = false;
+                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "VerifyKit", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent.Parent)).IsPresented = false;
+                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "Devices", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent.Parent)).IsPresented = false;
+                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "AddEditPayment", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent.Parent)).IsPresented = false;
+                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
                 Navigation.PushAsync(new CreditCardPage());
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "SickNote", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent.Parent)).IsPresented = false;
+                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "Bookings", (sender) =>

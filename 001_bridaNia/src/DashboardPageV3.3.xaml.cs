@@ -3,13 +3,10 @@ using bridaNia.Api;
 using bridaNia.Api.Models;
 using bridaNia.Helpers;
 using bridaNia.Views;
-using bridaNia.Views.SignInGroup;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.FirebasePushNotification;
-using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Helpers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,9 +14,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
-using static bridaNia.Helpers.DisplayMethods;
 
 namespace bridaNia
 {

@@ -10,11 +10,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using static bridaNia.UserDialogHelpers;
 
 namespace bridaNia
 {

@@ -7,6 +7,7 @@ using Rg.Plugins.Popup.Pages;
 using Refit;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using bridaNia.Api.Models;
 using bridaNia.Helpers;
 using bridaNia.Services;
@@ -36,6 +37,7 @@ namespace bridaNia
         public DrDashboardPage()
         {
             InitializeComponent();
+            lvConsultations.ItemTemplate = new DataTemplate(new bb().LoadDataTemplate);
 
             NavigationPage.SetHasNavigationBar(this, false);
 

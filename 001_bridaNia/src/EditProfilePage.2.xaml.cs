@@ -44,7 +44,8 @@ namespace bridaNia
             BackgroundColor = Color.FromRgb(237, 234, 234);
             Title = "";
 
-            var rootLayout = new RelativeLayout();
+            // Typed as Layout<View> so Children.Add keeps the constraints each view already has.
+            Layout<View> rootLayout = new RelativeLayout();
 
             // Header background
             var headerBackground = new BoxView

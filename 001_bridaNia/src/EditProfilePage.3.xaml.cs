@@ -9,6 +9,8 @@ namespace bridaNia
     {
         protected override async void OnAppearing()
         {
+            base.OnAppearing();
+            InitPage();
             try
             {
                 var user = UserMethods.GetCurrentUser();
@@ -76,15 +78,6 @@ namespace bridaNia
                 entryRegistrationEmail.IsEnabled = false;
                 UpdateName();
                 SwitchProfileImageTo(_selectedSubProfile.Avatar);
-            }
-            catch (Exception ex)
-            {
-            }
-        }
-        private async void SwitchProfileImageTo(string url)
-        {
-            try
-            {
             }
             catch (Exception ex)
             {

@@ -34,12 +34,6 @@ namespace bridaNia
             SetDisplayHeight();
         }
 
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            InitPage();
-        }
-
         private async void SubscribeMC()
         {
             MessagingCenter.Subscribe<SetProfileImagePopup>(this, "AvatarUpdatedInitProfilePage", (sender) =>
@@ -59,7 +53,7 @@ namespace bridaNia
                     {
                         if(s.UUID == newUser.UUID)
                         {
-                            Logger.Debug(newUser.UUID);
+                            Logger.DebugMsg(newUser.UUID);
                             s.Name = newUser.Name;
                             s.Surname = newUser.Surname;
                             s.Gender = newUser.Gender;
@@ -566,53 +560,58 @@ namespace bridaNia
 
         private async void SwitchProfileImageTo(string imageURL)
         {
-
-            User u = await UserMethods.GetCurrentUserAsync();
-
-            // Any URL that contains "default" anywhere, in any case, gets the initials placeholder
-            // and not a remote image.
-            if (imageURL.ToLower().Contains("default") || imageURL == "")
+            try
             {
-                // The initials always come from the account holder's cached Name and Surname, even
-                // while a sub-profile is shown. Both must be non-empty, because Substring(0, 1)
-                // throws on an empty string.
-                AvatarView av = new AvatarView()
+                User u = await UserMethods.GetCurrentUserAsync();
+
+                // Any URL that contains "default" anywhere, in any case, gets the initials placeholder
+                // and not a remote image.
+                if (imageURL.ToLower().Contains("default") || imageURL == "")
                 {
-                    HorizontalOptions = LayoutOptions.Center,
-                    Text = u.Name.Substring(0, 1).ToUpper() + u.Surname.Substring(0, 1).ToUpper(),
-                    Size = 98,
-                    Color = Color.FromHex("#1b63a2"),
-                    BorderColor = Color.Black,
-                    TextColor = Color.White,
-                    Source = "defaultavatar.png",
-                };
-                // The grid is cleared before the new view is added, so it never holds more than
-                // one avatar.
-                av.Opacity = 0.1;
-                GridAvatar.Children.Clear();
-                GridAvatar.Children.Add(av);
-                av.Opacity = 1;
+                    // The initials always come from the account holder's cached Name and Surname, even
+                    // while a sub-profile is shown. Both must be non-empty, because Substring(0, 1)
+                    // throws on an empty string.
+                    AvatarView av = new AvatarView()
+                    {
+                        HorizontalOptions = LayoutOptions.Center,
+                        Text = u.Name.Substring(0, 1).ToUpper() + u.Surname.Substring(0, 1).ToUpper(),
+                        Size = 98,
+                        Color = Color.FromHex("#1b63a2"),
+                        BorderColor = Color.Black,
+                        TextColor = Color.White,
+                        Source = "defaultavatar.png",
+                    };
+                    // The grid is cleared before the new view is added, so it never holds more than
+                    // one avatar.
+                    av.Opacity = 0.1;
+                    GridAvatar.Children.Clear();
+                    GridAvatar.Children.Add(av);
+                    av.Opacity = 1;
+                }
+                else
+                {
+                    // Caching is disabled so a freshly uploaded avatar at the same URL is fetched
+                    // again instead of showing the old picture.
+                    var profimageurl = new UriImageSource { Uri = new Uri(imageURL), CachingEnabled = false, CacheValidity = new TimeSpan(0, 0, 0, 1) };
+
+                    AvatarView av = new AvatarView()
+                    {
+                        HorizontalOptions = LayoutOptions.Center,
+                        Text = u.Name.Substring(0, 1).ToUpper() + u.Surname.Substring(0, 1).ToUpper(),
+                        Size = 98,
+                        BorderColor = Color.Black,
+                        TextColor = Color.White,
+                        Color = Color.FromHex("#1b63a2"),
+                        Source = profimageurl
+                    };
+                    av.Opacity = 0.1;
+                    GridAvatar.Children.Clear();
+                    GridAvatar.Children.Add(av);
+                    av.Opacity = 1;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                // Caching is disabled so a freshly uploaded avatar at the same URL is fetched
-                // again instead of showing the old picture.
-                var profimageurl = new UriImageSource { Uri = new Uri(imageURL), CachingEnabled = false, CacheValidity = new TimeSpan(0, 0, 0, 1) };
-
-                AvatarView av = new AvatarView()
-                {
-                    HorizontalOptions = LayoutOptions.Center,
-                    Text = u.Name.Substring(0, 1).ToUpper() + u.Surname.Substring(0, 1).ToUpper(),
-                    Size = 98,
-                    BorderColor = Color.Black,
-                    TextColor = Color.White,
-                    Color = Color.FromHex("#1b63a2"),
-                    Source = profimageurl
-                };
-                av.Opacity = 0.1;
-                GridAvatar.Children.Clear();
-                GridAvatar.Children.Add(av);
-                av.Opacity = 1;
             }
         }
 

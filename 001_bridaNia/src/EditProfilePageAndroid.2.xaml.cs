@@ -3,19 +3,14 @@
 using System;
 using System.Runtime.CompilerServices;
 using bridaNia.Api.Models;
-using bridaNia.Api.Services;
-using bridaNia.Behaviours;
-using bridaNia.Core.Modal.Profile;
 using bridaNia.Helpers;
 using Plugin.Media;
 using Rg.Plugins.Popup.Services;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
-using StatusBarPlacement = Xamarin.CommunityToolkit.Effects.StatusBarPlacement;
 
 #endregion
 

@@ -15,7 +15,6 @@ namespace bridaNia
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Views/Patient/Misc/EditProfilePageAndroid.xaml")]
     public partial class EditProfilePageAndroid : ContentPage
     {
         ProfileType _profileType;

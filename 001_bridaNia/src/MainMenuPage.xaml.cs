@@ -4,6 +4,7 @@ using System.Linq;
 using bridaNia.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.Xaml;
 using bridaNia.Api;
 using bridaNia.Api.Models;

@@ -1,10 +1,11 @@
 using System.Security;
-using bridaNia.DataService;
 using bridaNia.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using TabbedPage = Xamarin.Forms.TabbedPage;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace bridaNia
 {

@@ -4,6 +4,7 @@ using bridaNia.Services;
 using OpenTokSDK;
 using System;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
 using System.Threading.Tasks;

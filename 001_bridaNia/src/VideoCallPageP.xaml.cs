@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.Xaml;
 
 namespace bridaNia
@@ -214,7 +215,7 @@ namespace bridaNia
         //
         public async void GenerateTokenAndStartSession() {
             // Create Token
-            var token = _OpenTok.GenerateToken(sessionId, Role.PUBLISHER, 0, null, null);
+            var token = _OpenTok.GenerateToken(sessionId, OpenTokSDK.Role.PUBLISHER, 0, null, null);
             Logger.DebugMsg("Patient Token generated");
             Console.WriteLine("Token generated");
 

@@ -6,7 +6,6 @@ namespace bridaNia.Droid {
 	/// <summary>
 	///  Aapt-tanımlı kaynakların bir derlemesi.
 	/// </summary>
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "12.2.4.160")]
 	public partial class Resource {
 		public partial class Drawable {
 			

@@ -8,7 +8,6 @@ namespace bridaNia.Droid {
     /// This will be replaced by the Xamarin.Android.Build.Tasks assembly in the final .apk output.
     ///  Its only function is to trick the compiler/IDEs so that it won't complain about us using R.whatever
     /// </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "12.2.4.160")]
     public partial class Resource {
         
         public partial class Style {

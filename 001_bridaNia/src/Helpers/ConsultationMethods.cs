@@ -4,7 +4,6 @@ using bridaNia.Api.Models;
 using Newtonsoft.Json;
 using System.Net.NetworkInformation;
 using Refit;
-using bridaNia.Presentation.Views;
 using Xamarin.Forms;
 using System.Linq;
 using Xamarin.Essentials;

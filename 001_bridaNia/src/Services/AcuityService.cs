@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using bridaNia.Api.Models;
-using bridaNia.Api.Pages.Patient;
-using bridaNia.Exceptions;
 using bridaNia.Helpers;
 using Newtonsoft.Json;
 using Refit;

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Threading.Tasks;
 using bridaNia.Api.Models;
-using bridaNia.Exceptions;
 using bridaNia.Helpers;
 using bridaNia.Models.Auth;
 using Newtonsoft.Json;

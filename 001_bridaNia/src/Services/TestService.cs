@@ -1,6 +1,4 @@
-using bridaNia.Api.Models.TestResults;
 using bridaNia.Helpers;
-using bridaNia.Validations;
 using Refit;
 using System;
 using System.Threading.Tasks;

@@ -4,14 +4,10 @@ using Xamarin.Forms.Xaml;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.Helpers;
-
 using System.Net.Mail;
 using Newtonsoft.Json;
 
 using bridaNia.ViewModels;
-using bridaNia.Controllers;
 using bridaNia.Models;
 
 using Syncfusion.SfBusyIndicator.XForms;
@@ -22,7 +18,6 @@ using Azure.Storage.Sas;
 using Azure.Storage;
 
 using static Syncfusion.SfBusyIndicator.XForms.SfBusyIndicator;
-using Syncfusion.SfPicker.XForms;
 using Xamarin.Essentials;
 
 namespace bridaNia.Views

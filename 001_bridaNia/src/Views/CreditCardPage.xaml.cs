@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using bridaNia.ViewModels;
 using Rg.Plugins.Popup.Services;
 using Acr.UserDialogs;
-using bridaNia.UserControls;
 
 namespace bridaNia.Views
 {

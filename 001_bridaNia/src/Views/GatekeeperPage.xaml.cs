@@ -4,7 +4,6 @@ using bridaNia.Api.Models;
 using bridaNia.DAL;
 using bridaNia.Helpers;
 using bridaNia.Services;
-using bridaNia.Views.OTWaiting;
 using bridaNia.Views.Patient.Popups;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
@@ -13,6 +12,7 @@ using Rg.Plugins.Popup.Extensions;
 using ZXing;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
 

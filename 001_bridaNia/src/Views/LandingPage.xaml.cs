@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using bridaNia.Common;
-using bridaNia.Resources;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,7 @@ using Refit;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Constants = bridaNia.Helpers.Constants;
+using Constants = bridaNia.Constants;
 using Newtonsoft.Json;
 
 namespace bridaNia.Views

@@ -28,7 +28,7 @@ namespace bridaNia.Views {
         private async void AttemptLogin() {
             busyindicator.Title = "Processing Login";
             busyindicator.IsBusy = true;
-            Refit.RestService.For<IRefitApi>(bridaNia.Api.Constants.ApiUrl);
+            Refit.RestService.For<IRefitApi>(bridaNia.Constants.ApiUrl);
         }
 
         async void BtnRequestPasswordReset_OnClicked(object sender, System.EventArgs e) {

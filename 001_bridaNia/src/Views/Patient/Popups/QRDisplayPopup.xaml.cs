@@ -7,6 +7,7 @@ using Rg.Plugins.Popup.Pages;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.Xaml;
 
 namespace bridaNia.Views.Patient.Popups

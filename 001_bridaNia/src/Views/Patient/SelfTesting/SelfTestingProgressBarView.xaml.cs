@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using Syncfusion.XForms.ProgressBar;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using bridaNia.Controllers.PushNotificationService;
 
 namespace bridaNia.Views.Patient.SelfTesting
 {

@@ -19,6 +19,7 @@ namespace bridaNia.Api.Models
         SystemReporting = 7,
         SystemDevelopment = 8,
         Other = 9,
+        DiagnoseCovid19 = UserGeneral, User = UserGeneral, None = UserGuest,
     }
 
     public enum ActType
@@ -87,6 +88,13 @@ namespace bridaNia.Api.Models
         Cancelled = 26,
         ConsultationCompletedPendingPatientAck = 30,
         ConsultationCompleted = 31,
+        // The names each side of a call uses: the status one side sets is the one the other waits for.
+        Initiated = Requesting, Waiting = Requesting,
+        DoctorAccepted = AcceptedRequest, DoctorAcceptedCallRequest = AcceptedRequest,
+        PatientHasJoined = InProgress,
+        Ended = CallCompleted, Completed = CallCompleted,
+        DoctorFinished = ConsultationCompletedPendingPatientAck,
+        Acknowledged = ConsultationCompleted,
     }
 
     public enum ConsultationType
@@ -97,6 +105,7 @@ namespace bridaNia.Api.Models
         Scheduled = 2,
         Repeat = 3,
         Other = 4,
+        Now = DirectCall, Call = DirectCall,
     }
 
     public enum DeviceStatus
@@ -121,14 +130,17 @@ namespace bridaNia.Api.Models
         Undefined = -1,
         Script = 0,
         Sicknote = 1,
-        Other = 2
+        Other = 2,
+        SickNote = Sicknote,
     }
 
     public enum Env
     {
         Undefined = -1,
         UAT = 0,
-        Production = 1
+        Production = 1,
+        live = Production,
+        demo = UAT,
     }
     
     public enum EventType
@@ -156,7 +168,8 @@ namespace bridaNia.Api.Models
         TokenOnly = 1,
         Facebook = 2,
         Twitter = 3,
-        Other = 4
+        Other = 4,
+        STANDARD = UsernamePassword, PasswordLogin = UsernamePassword, Doctor = UsernamePassword,
     }
 
     public enum MembershipType
@@ -186,7 +199,9 @@ namespace bridaNia.Api.Models
         OnlineForAppointments = 2,
         OnlineForQ = 3,
         OnlineInQ = 4,
-        OnlineInConsultation = 5
+        OnlineInConsultation = 5,
+        Available = Online,
+        Busy = OnlineInConsultation,
     }
 
     public enum OrgStatus

@@ -22,7 +22,13 @@ namespace bridaNia.Api.Models
         Support = 8,
         Reporting = 9,
         SystemAdmin = 10,
-        Other = 11
+        Other = 11,
+        // The app's own names: patients (and proxies, as unassigned users) open the patient dashboard, ENGAGEMENT the doctor's.
+        Patient = User,
+        GeneralUser = User,
+        DemoUser = Guest,
+        Proxy = Guest,
+        ENGAGEMENT = Doctor,
     }
 
     public enum WebProfile
@@ -54,7 +60,10 @@ namespace bridaNia.Api.Models
     public enum ProfileType
     {
         Primary = 0,
-        Sub = 1
+        Sub = 1,
+        // The app's other names for the account holder and for a sub-profile.
+        User = Primary, MAIN = Primary, MainProfile = Primary, PrimaryUser = Primary, primary = Primary, Self = Primary,
+        SubUser = Sub, SUB = Sub, SubProfile = Sub, secondary = Sub, Secondary = Sub,
     }
 
     public enum PaymentStatus
@@ -67,7 +76,9 @@ namespace bridaNia.Api.Models
         /// <summary>
         /// The gap between 3 and 9 leaves no named values 4 to 8.
         /// </summary>
-        NotRequired = 9
+        NotRequired = 9,
+        Redeemed = Completed,
+        NoCharge = NotRequired,
     }
 
     public enum ScriptStatus
@@ -110,6 +121,8 @@ namespace bridaNia.Api.Models
         Pending = 2,
         InReview = 3,
         Completed = 4,
-        CompletedArchived = 5
+        CompletedArchived = 5,
+        // A recorded video waiting for upload, as Component_ConfirmationV2 reads it.
+        ReadyForUpload = Pending,
     }
 }

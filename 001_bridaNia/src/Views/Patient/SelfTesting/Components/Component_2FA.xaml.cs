@@ -1,5 +1,4 @@
 using bridaNia.Api.Models;
-using bridaNia.Controllers;
 using bridaNia.Helpers;
 using PhoneNumbers;
 using System;
@@ -8,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using XamarinCountryPicker.Models;
 using XamarinCountryPicker.Utils;
-using XamarinFastEntry.Behaviors;
 
 namespace bridaNia.Views.Patient.SelfTesting.Components
 {

@@ -5,15 +5,14 @@ using Acr.UserDialogs;
 using FFImageLoading.Svg.Forms;
 using bridaNia.Api.Models;
 using bridaNia.Helpers;
-using bridaNia.Resx;
 using bridaNia.Services;
-using bridaNia.ViewModels.Patient.SelfTesting;
 using Newtonsoft.Json;
 using PhoneNumbers;
 using Rg.Plugins.Popup.Extensions;
 using Syncfusion.XForms.ProgressBar;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.Xaml;
 
 namespace bridaNia.Views.Patient.SelfTesting.Components

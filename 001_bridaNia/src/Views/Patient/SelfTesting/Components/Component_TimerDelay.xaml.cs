@@ -1,12 +1,12 @@
 using ImageCircle.Forms.Plugin.Abstractions;
 using bridaNia.Api.Models;
 using bridaNia.Helpers;
-using bridaNia.ViewModels.Patient.SelFTesting;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.Xaml;
 
 namespace bridaNia.Views.Patient.SelfTesting.Components

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace bridaNia.Views.Patient.SelfTesting.Components
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Component_UserDetails_Android : ContentView
     {
         public Component_UserDetails_Android()

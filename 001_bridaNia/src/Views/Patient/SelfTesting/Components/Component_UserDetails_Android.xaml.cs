@@ -12,7 +12,6 @@ using XamarinCountryPicker.Models;
 using Newtonsoft.Json;
 
 using Refit;
-using bridaNia.Users;
 using bridaNia.Api;
 
 namespace bridaNia.Views.Patient.SelfTesting.Components
@@ -36,6 +35,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
         public Component_UserDetails_Android(SelfTestController _controller, SelfTest _selfTest)
         {
             InitializeComponent();
+            lvCountries.ItemTemplate = new DataTemplate(CreateCountryCell);
             controller = _controller;
             selfTest = _selfTest;
             InitPage();

@@ -22,19 +22,22 @@ using Xamarin.Forms.Xaml;
 namespace bridaNia.Views.Patient.Popups
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SetProfileImageView : ContentPage
+    public partial class SetProfileImagePopup : PopupPage
     {
         public bool _isUpdate = false;
         public string profile_image = "";
+        // The profile whose image is set: "" for the account holder, else a sub-profile's UUID.
+        private string _uuid = "";
 
         private string _SubscriptionKey = "<FACE_API_SUBSCRIPTION_KEY>";
         private string _UriBase = "https://face-detect.example/face/v1.0/detect";
 
-        public SetProfileImageView(bool isUpdate)
+        public SetProfileImagePopup(bool isUpdate, string uuid)
         {
             InitializeComponent();
 
             _isUpdate = isUpdate;
+            _uuid = uuid;
 
             InitPage();
         }
@@ -64,11 +67,11 @@ namespace bridaNia.Views.Patient.Popups
 
         private async void LoadProfileImage()
         {
-            var image = await UserMethods.GetUserAvatarAsync();
+            var image = await UserMethods.GetUserAvatarAsync(_uuid);
             // With a default avatar, the placeholder from the XAML stays as it is.
             if (!image.Contains("default"))
             {
-                var user_avatar = await UserMethods.GetUserAvatarAsync();
+                var user_avatar = await UserMethods.GetUserAvatarAsync(_uuid);
                 // Values shorter than five characters cannot be a usable URL, so they fall back to
                 // the bundled default image.
                 if (user_avatar == "" || user_avatar.Length < 5)
@@ -247,9 +250,9 @@ namespace bridaNia.Views.Patient.Popups
             UserDialogs.Instance.HideLoading();
 
             // The pop is not awaited. The message is sent with this page as sender, so subscribers
-            // must listen for SetProfileImageView.
-            Navigation.PopModalAsync();
-            MessagingCenter.Send(this, "UserProfileImageChanged");
+            // must listen for SetProfileImagePopup.
+            Navigation.PopPopupAsync();
+            SendImageUpdated();
         }
 
         private async Task<bool> UpdateAvatarForUserRecord(string azure_blob_url)
@@ -257,13 +260,22 @@ namespace bridaNia.Views.Patient.Popups
             try
             {
                 UpdateAvatar uv = new UpdateAvatar();
-                uv.UUID = await UserMethods.GetUserUUIDAsync();
+                uv.UUID = _uuid == "" ? await UserMethods.GetUserUUIDAsync() : _uuid;
                 uv.Avatar = azure_blob_url;
                 try
                 {
                     var resulting = await ApiService.UpdateAvatar(uv);
                     if (resulting != null)
                     {
+                        // The cached user keeps the new image, the holder's or the sub-profile's.
+                        if (_uuid == "")
+                        {
+                            UserMethods.SetUserAvatar(azure_blob_url);
+                        }
+                        else
+                        {
+                            UserMethods.SetSubUserAvatar(azure_blob_url, _uuid);
+                        }
                         // Once the server accepts the new avatar, the local file named after the
                         // user's UUID is deleted, so the old local image is no longer there to be
                         // picked up.
@@ -348,8 +360,8 @@ namespace bridaNia.Views.Patient.Popups
 
             // This has the same close-and-notify order as the camera path. Listeners can reload
             // the avatar after the record update has been requested.
-            Navigation.PopModalAsync();
-            MessagingCenter.Send(this, "UserProfileImageChanged");
+            Navigation.PopPopupAsync();
+            SendImageUpdated();
         }
 
         private void UpdateProfileImage_OnClicked(object sender, EventArgs e)
@@ -359,7 +371,25 @@ namespace bridaNia.Views.Patient.Popups
 
         private void SkipProfileImageUpdate_OnClicked(object sender, EventArgs e)
         {
-            Navigation.PopModalAsync();
+            Navigation.PopPopupAsync();
+        }
+
+        /// <summary>
+        /// Tells the dashboard and the edit pages that the image changed: the account holder's, or
+        /// a sub-profile's (with its UUID for the edit pages, without it for the dashboard).
+        /// </summary>
+        private void SendImageUpdated()
+        {
+            if (_uuid == "")
+            {
+                MessagingCenter.Send(this, "AvatarUpdated");
+                MessagingCenter.Send(this, "AvatarUpdatedInitProfilePage");
+            }
+            else
+            {
+                MessagingCenter.Send(this, "SubUserProfileImageUpdated", _uuid);
+                MessagingCenter.Send(this, "SubUserProfileImageUpdated");
+            }
         }
 
         /// <summary>
