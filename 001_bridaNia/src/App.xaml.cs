@@ -279,6 +279,11 @@ namespace bridaNia
                  
                 DetermineStartupPage();                                
             });
+            MessagingCenter.Subscribe<DrDashboardPage>(this, "Logout", (sender) =>
+            {
+                Preferences.Remove("CurrentUser");
+                DetermineStartupPage();
+            });
         }
 
 

@@ -107,7 +107,6 @@ namespace bridaNia
                 }
                 var currentUser = await UserMethods.GetCurrentUserAsync();
 
-                UpdateName();
 
 
                 // A null or malformed avatar URL throws inside SwitchProfileImageTo and falls back
@@ -153,6 +152,7 @@ namespace bridaNia
                 entryRegistrationEmail.Text = currentUser.Email;
                 entryRegistrationName.Text = currentUser.Name;
                 entryRegistrationSurname.Text = currentUser.Surname;
+                UpdateName();
                 // A null DateOfBirth throws on the cast; it is caught here and leaves the hint
                 // showing the cached value.
                 try
@@ -205,7 +205,6 @@ namespace bridaNia
                 var subUser = await ApiService.GetUser(_selectedSubProfile.UUID);
 
 
-                UpdateName();
 
                 SwitchProfileImageTo(subUser.Avatar);
 
@@ -237,6 +236,7 @@ namespace bridaNia
                 entryRegistrationEmail.Text = subUser.Email;
                 entryRegistrationName.Text = subUser.Name;
                 entryRegistrationSurname.Text = subUser.Surname;
+                UpdateName();
                 try
                 {
                     if (subUser.DateOfBirth != null)

@@ -30,15 +30,32 @@ namespace bridaNia.Tests
 
         public string DataDirectory { get; } = Directory.CreateTempSubdirectory("bridaNia-test").FullName;
 
+        // A phone starts the app in a new process; here the app's static state is set back to its first values.
+        static readonly Dictionary<System.Reflection.FieldInfo, object> firstValues = new[] { typeof(Constants), typeof(StaticData) }
+            .SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+
         /// <summary>Starts (or restarts) the app on the phone, keeping its data folder.</summary>
         public Phone Start(string platform = "Android", params (string, string)[] settings)
         {
             Phone?.Dispose();
+            foreach (var (field, value) in firstValues) field.SetValue(null, value);
             var options = new PhoneOptions { Platform = platform, DataDirectory = DataDirectory, SettleSeconds = 20 };
             options.Settings["ApiUrl"] = Url + "/api/v2";
             foreach (var (name, value) in settings) options.Settings[name] = value;
             return Phone = Phone.Start(() => new App(), options);
         }
+
+        /// <summary>Registers an account holder through the backend, as the registration pages do.</summary>
+        public void Register(string email, string password, string region = "UK", string role = "Patient")
+        {
+            var body = "{\"email\":\"" + email + "\",\"pwd\":\"" + password + "\",\"name\":\"Pat\",\"surname\":\"Ient\",\"region\":\"" + region + "\",\"primaryRole\":{\"role\":\"" + role + "\"}}";
+            Http.PostAsync("/api/v2/User", new StringContent(body, System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+        }
+
+        /// <summary>Logs in on the open login page of either platform.</summary>
+        public string LogIn(string email, string password) =>
+            Do("tap LOGIN", "type entryLoginEmail " + email, "type entryLoginPassword " + password, "tap btnLoginUser");
 
         public string Do(params string[] commands)
         {
