@@ -46,7 +46,7 @@ namespace PhoneStandIn
                 case "": case "screen": case "wait": return;
                 case "tap": Tap(Find(Unquote(rest), "button", "tap", "row")); return;
                 case "type": TypeInto(Find(name, "entry", "password", "editor"), Unquote(text)); return;
-                case "pick": Pick(Find(name, "picker", "date"), Unquote(text)); return;
+                case "pick": Pick(Find(name, "picker", "date", "stepper"), Unquote(text)); return;
                 case "back": RunApp(Back); return;
                 case "answer": RunApp(() => Answer(Unquote(rest))); return;
                 case "photo": case "scan": RunApp(() => Answer(Unquote(rest), verb)); return;
@@ -162,6 +162,12 @@ namespace PhoneStandIn
                     throw new PhoneInputException("pick DATEPICKER yyyy-MM-dd");
                 pick = () => datePicker.Date = date;
             }
+            else if (element is Stepper stepper)
+            {
+                if (!double.TryParse(choice, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
+                    throw new PhoneInputException("pick STEPPER number");
+                pick = () => stepper.Value = value;
+            }
             else
             {
                 var picker = (Picker)element;
@@ -192,7 +198,7 @@ namespace PhoneStandIn
                 Tell("[phone] back on the first page: the app goes to the background");
         }
 
-        /// <summary>The element on the top page named (x:Name, else its text) by <paramref name="name"/>, of one of those kinds.</summary>
+        /// <summary>The element on the top page named (x:Name, else its text, else its kind: "date", "picker"...) by <paramref name="name"/>, of one of those kinds.</summary>
         Item Find(string name, params string[] kinds)
         {
             name = name.Trim().TrimStart('#');
@@ -200,6 +206,7 @@ namespace PhoneStandIn
             return items.FirstOrDefault(i => Same(i.Name, name))
                 ?? items.FirstOrDefault(i => Same(i.Text, name))
                 ?? items.FirstOrDefault(i => i.Text?.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? items.FirstOrDefault(i => Same(i.Kind, name))
                 ?? throw new PhoneInputException("no " + string.Join("/", kinds) + " '" + name + "' on this screen");
         }
 
@@ -231,6 +238,7 @@ namespace PhoneStandIn
                 case Editor e: return "[editor] " + (string.IsNullOrEmpty(e.Text) ? "(" + e.Placeholder + ")" : "\"" + e.Text + "\"");
                 case Picker p: return "[picker] " + p.Title + ": " + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "-") + "  {" + string.Join(" | ", p.Items) + "}";
                 case DatePicker d: return "[date] " + d.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                case Stepper st: return "[stepper] " + st.Value.ToString(CultureInfo.InvariantCulture);
                 case Switch s: return "[switch] " + (s.IsToggled ? "on" : "off");
                 case CheckBox c: return "[check] " + (c.IsChecked ? "on" : "off");
                 case WebView w: return "[web] " + (w.Source as UrlWebViewSource)?.Url;
@@ -273,7 +281,9 @@ namespace PhoneStandIn
                 case Entry entry: Add(entry.IsPassword ? "password" : "entry", entry.Placeholder); return;
                 case Editor editor: Add("editor", editor.Placeholder); return;
                 case Picker picker: Add("picker", picker.Title); return;
-                case DatePicker _: Add("date", null); return;
+                // A date picker or stepper inside a control (e.g. a picker stand-in) goes by that control's name.
+                case DatePicker _: Add("date", null); items[items.Count - 1].Name ??= NameOf(element.Parent) ?? NameOf(element.Parent?.Parent); return;
+                case Stepper _: Add("stepper", null); items[items.Count - 1].Name ??= NameOf(element.Parent); return;
                 case Switch _: Add("switch", null); return;
                 case CheckBox _: Add("check", null); return;
                 case WebView _: Add("web", null); return;

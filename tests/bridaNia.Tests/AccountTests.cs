@@ -73,5 +73,22 @@ namespace bridaNia.Tests
             Assert.Contains("# SelfTestController", h.Do("menu", "tap menuSelfTesting"));
             Assert.Contains("# EditProfilePageAndroid", h.Do("menu", "tap menuEditProfile"));
         }
+    
+        [Fact]
+        public void AnExpiredAccessTokenIsRefreshedAndTheCallRetried()
+        {
+            using var h = new Harness();
+            h.Register("pat@x.example", "Secret123!");
+            h.Start();
+            h.LogIn("pat@x.example", "Secret123!");
+            var refresh = Xamarin.Essentials.SecureStorage.GetAsync("refreshToken").Result;
+            Xamarin.Essentials.SecureStorage.SetAsync("accessToken", "expired").Wait();
+            var call = h.Phone.OnMain(() => Services.ApiService.GetUser(Helpers.UserMethods.GetUserUUID()));
+            for (int i = 0; i < 10 && !call.IsCompleted; i++) h.Do("wait 1");
+            var user = call.Result;
+            Assert.Equal("pat@x.example", user.Email);
+            Assert.NotEqual("expired", Xamarin.Essentials.SecureStorage.GetAsync("accessToken").Result);
+            Assert.NotEqual(refresh, Xamarin.Essentials.SecureStorage.GetAsync("refreshToken").Result);
+        }
     }
 }

@@ -243,9 +243,9 @@ namespace bridaNia.Services
                 {
                     tryCount++;
                     var apiResponse = await Api.GetTestLocationDetail(locationID, await AuthHelper.GetAuthTokenHeader());
-                    // The whole response, including its content, is serialised into the debug log
+                    // The status and content of the response are serialised into the debug log
                     // on every attempt.
-                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse));
+                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(new { apiResponse.StatusCode, apiResponse.Content }));
 
                     switch (apiResponse.StatusCode)
                     {
@@ -576,7 +576,7 @@ namespace bridaNia.Services
                     var apiResponse = await Api.CreateOrder(order, await AuthHelper.GetAuthTokenHeader());
                     // The whole response is logged on every attempt, including ones that will be
                     // retried.
-                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse));
+                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(new { apiResponse.StatusCode, apiResponse.Content }));
                     Logger.DebugMsg("ApiResponseStatusCode:" + apiResponse.StatusCode);
                     switch (apiResponse.StatusCode)
                     {
@@ -611,7 +611,7 @@ namespace bridaNia.Services
                     // The request object is built again on every attempt from the same url.
                     OcrRequest request = new OcrRequest() { Url = url };
                     var apiResponse = await Api.RequestOcr(request, await AuthHelper.GetAuthTokenHeader());
-                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse));
+                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(new { apiResponse.StatusCode, apiResponse.Content }));
                     Logger.DebugMsg("ApiResponseStatusCode:" + apiResponse.StatusCode);
                     switch (apiResponse.StatusCode)
                     {
@@ -652,7 +652,7 @@ namespace bridaNia.Services
                     // Success = false without sending a request.
                     TmManualBarcodeQuery query = new TmManualBarcodeQuery() { FirstName = name.Trim(), LastName = surname.Trim(), DateOfBirth = dob,OrderNumber = orderNumber };
                     var apiResponse = await Api.CheckForManualBarcode(query, await AuthHelper.GetAuthTokenHeader());
-                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse));
+                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(new { apiResponse.StatusCode, apiResponse.Content }));
                     Logger.DebugMsg("ApiResponseStatusCode:" + apiResponse.StatusCode);
                     switch (apiResponse.StatusCode)
                     {
