@@ -13,6 +13,10 @@ namespace bridaNia
         public static bool Lite = true;
         public static string Region = "";
         public static string ApiUrl = "https://healthapi.example/api/v2";
+        public static string ProfileStorageConnectionString = "DefaultEndpointsProtocol=https;AccountName=samplestorageaccount;AccountKey=YOUR_ACCOUNT_KEY;EndpointSuffix=core.windows.net";
+        public static string ScriptStorageConnectionString = "DefaultEndpointsProtocol=https;AccountName=samplestorageaccount;AccountKey=YOUR_ACCOUNT_KEY;EndpointSuffix=core.windows.net";
+        public static string SelfTestStorageUrl = "https://blobstore.example/testimage/";
+        public static string SelfTestStorageSas = "YOUR_SAS_TOKEN";
         public static bool InPreAPIUpdatePeriod = false;
 
         /// <summary>

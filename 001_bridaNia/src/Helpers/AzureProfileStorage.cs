@@ -33,7 +33,7 @@ namespace bridaNia.Helpers
             try
             {
 
-                CloudStorageAccount storageAccount = CloudStorageAccount.Parse("DefaultEndpointsProtocol=https;AccountName=samplestorageaccount;AccountKey=YOUR_ACCOUNT_KEY;EndpointSuffix=core.windows.net");
+                CloudStorageAccount storageAccount = CloudStorageAccount.Parse(Constants.ProfileStorageConnectionString);
 
                 CloudBlobClient blobClient = storageAccount.CreateCloudBlobClient();
                 profile_container = blobClient.GetContainerReference("profile");

@@ -23,7 +23,7 @@ namespace bridaNia.Helpers
             try
             {
 
-                CloudStorageAccount storageAccount = CloudStorageAccount.Parse("DefaultEndpointsProtocol=https;AccountName=samplestorageaccount;AccountKey=YOUR_ACCOUNT_KEY;EndpointSuffix=core.windows.net");
+                CloudStorageAccount storageAccount = CloudStorageAccount.Parse(Constants.ScriptStorageConnectionString);
 
                 CloudBlobClient blobClient = storageAccount.CreateCloudBlobClient();
                 script_container = blobClient.GetContainerReference("scripts");

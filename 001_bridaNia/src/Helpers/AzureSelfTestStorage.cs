@@ -34,11 +34,11 @@ namespace bridaNia.Helpers
             {
                 // Each upload builds its own credentials and blob URI instead of going through a
                 // shared container.
-                StorageCredentials credentials = new StorageCredentials("YOUR_SAS_TOKEN");
+                StorageCredentials credentials = new StorageCredentials(Constants.SelfTestStorageSas);
                 // A fresh GUID name per upload keeps blobs from colliding, for example
                 // "3f2a....png".
                 string name = Guid.NewGuid().ToString() + ".png";
-                Uri uri = new Uri("https://blobstore.example/testimage/" + name);
+                Uri uri = new Uri(Constants.SelfTestStorageUrl + name);
                 CloudBlockBlob blockBlob = new CloudBlockBlob(uri, credentials);
 
                 await blockBlob.UploadFromFileAsync(imageToUpload);
@@ -57,9 +57,9 @@ namespace bridaNia.Helpers
         {
             try
             {
-                StorageCredentials credentials = new StorageCredentials("YOUR_SAS_TOKEN");
+                StorageCredentials credentials = new StorageCredentials(Constants.SelfTestStorageSas);
                 string name = Guid.NewGuid().ToString() + ".png";
-                Uri uri = new Uri("https://blobstore.example/testimage/" + name);
+                Uri uri = new Uri(Constants.SelfTestStorageUrl + name);
                 CloudBlockBlob blockBlob = new CloudBlockBlob(uri, credentials);
 
                 // Sends the whole array, from offset 0 to its full length.
