@@ -24,6 +24,8 @@ namespace PhoneStandIn
         public string Platform = "Android";
         public string DataDirectory;
         public Dictionary<string, string> Settings = new Dictionary<string, string>();
+        /// <summary>Azurite's blob endpoint (http://127.0.0.1:10000): the app's blob storage settings point at it.</summary>
+        public string Azurite;
         /// <summary>How long a command may keep the app busy before the screen is shown anyway.</summary>
         public double SettleSeconds = 30;
     }
@@ -96,6 +98,7 @@ namespace PhoneStandIn
                 Essentials.Platform.DataDirectory = Path.GetFullPath(options.DataDirectory);
             Essentials.Platform.Ask = Ask;
             Essentials.Platform.Tell = Tell;
+            if (!string.IsNullOrEmpty(options.Azurite)) UseAzurite(options.Azurite, options.Settings);
             SetConstants(options.Settings);
 
             var services = new Services(this);

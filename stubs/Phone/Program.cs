@@ -13,13 +13,14 @@ namespace PhoneStandIn
             return Run(() => new bridaNia.App(), args);
         }
 
-        /// <summary>Options: --platform Android|iOS, --data DIR, --set Name=Value (bridaNia.Constants), --settle SECONDS;
-        /// environment: PHONE_PLATFORM, PHONE_DATA, PHONE_SET_Name=Value. Options win.</summary>
+        /// <summary>Options: --platform Android|iOS, --data DIR, --azurite URL, --set Name=Value (bridaNia.Constants), --settle SECONDS;
+        /// environment: PHONE_PLATFORM, PHONE_DATA, PHONE_AZURITE, PHONE_SET_Name=Value. Options win.</summary>
         public static PhoneOptions Options(string[] args)
         {
             var options = new PhoneOptions();
             options.Platform = Environment.GetEnvironmentVariable("PHONE_PLATFORM") ?? options.Platform;
             options.DataDirectory = Environment.GetEnvironmentVariable("PHONE_DATA");
+            options.Azurite = Environment.GetEnvironmentVariable("PHONE_AZURITE");
             foreach (DictionaryEntry variable in Environment.GetEnvironmentVariables())
                 if (((string)variable.Key).StartsWith("PHONE_SET_"))
                     options.Settings[((string)variable.Key).Substring("PHONE_SET_".Length)] = (string)variable.Value;
@@ -30,6 +31,7 @@ namespace PhoneStandIn
                 {
                     case "--platform": options.Platform = Value(); break;
                     case "--data": options.DataDirectory = Value(); break;
+                    case "--azurite": options.Azurite = Value(); break;
                     case "--settle": options.SettleSeconds = double.Parse(Value(), System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--set":
                         var setting = Value();
