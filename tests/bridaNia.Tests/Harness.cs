@@ -36,6 +36,7 @@ namespace bridaNia.Tests
             Phone?.Dispose();
             var options = new PhoneOptions { Platform = platform, DataDirectory = DataDirectory, SettleSeconds = 20 };
             options.Settings["ApiUrl"] = Url + "/api/v2";
+            options.Azurite = Azurite.Url;
             foreach (var (name, value) in settings) options.Settings[name] = value;
             return Phone = Phone.Start(() => new App(), options);
         }
