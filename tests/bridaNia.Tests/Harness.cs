@@ -42,6 +42,7 @@ namespace bridaNia.Tests
             foreach (var (field, value) in firstValues) field.SetValue(null, value);
             var options = new PhoneOptions { Platform = platform, DataDirectory = DataDirectory, SettleSeconds = 20 };
             options.Settings["ApiUrl"] = Url + "/api/v2";
+            options.Azurite = Azurite.Url;
             foreach (var (name, value) in settings) options.Settings[name] = value;
             return Phone = Phone.Start(() => new App(), options);
         }
