@@ -257,7 +257,7 @@ namespace PhoneStandIn
 
         void Walk(Element element, int depth, List<Item> items)
         {
-            if (element == null || element is VisualElement v && !v.IsVisible)
+            if (element == null || element is VisualElement v && (!v.IsVisible || v.Opacity == 0))
                 return;
             bool tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
             void Add(string kind, string text) =>
@@ -287,6 +287,10 @@ namespace PhoneStandIn
                     Walk(list.FooterElement, depth + 1, items);
                     return;
                 case CarouselView carousel:
+                    // the platform shows the card at Position and makes it the current item
+                    var cards = carousel.ItemsSource?.Cast<object>().ToList();
+                    if (carousel.CurrentItem == null && carousel.Position < cards?.Count)
+                        carousel.SetValueFromRenderer(CarouselView.CurrentItemProperty, cards[carousel.Position]);
                     Add("list", null);
                     int n = 0;
                     foreach (var data in carousel.ItemsSource ?? new object[0])
