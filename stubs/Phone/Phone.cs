@@ -97,6 +97,8 @@ namespace PhoneStandIn
             Essentials.Platform.Ask = Ask;
             Essentials.Platform.Tell = Tell;
             SetConstants(options.Settings);
+            // a phone starts with no popups left on screen by an earlier run in this process
+            while (Popups().Count > 0) PopPopup();
 
             var services = new Services(this);
             Device.PlatformServices = services;
