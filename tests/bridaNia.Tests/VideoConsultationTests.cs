@@ -44,6 +44,14 @@ namespace bridaNia.Tests
 
         static bool Told(Harness h, string text) => h.Phone.Told.Any(t => t.Contains(text));
 
+        /// <summary>Lets the phone's timers run a second at a time until the other side's change shows (the apps poll).</summary>
+        static string WaitFor(Harness h, Func<string, bool> shown, int seconds = 25)
+        {
+            var screen = h.Do("wait 1");
+            for (int i = 1; i < seconds && !shown(screen); i++) screen = h.Do("wait 1");
+            return screen;
+        }
+
         /// <summary>The patient (through the server) calls the doctor on the phone, who answers; the patient joins.</summary>
         static (User Patient, Consultation Call) IncomingCallAnswered(Harness h)
         {
@@ -56,7 +64,7 @@ namespace bridaNia.Tests
             });
             h.Start();
             LogIn(h, "doctor@bridania.example", "Doctor123!");
-            var screen = h.Do("wait 3");
+            var screen = WaitFor(h, s => s.Contains("[button] ANSWER"));
             Assert.Contains("INCOMING CALL\nPat\nIent\nMale  #lblGender\n1990-05-04  #lblDOB\nSORE THROAT", screen);
             Assert.Contains("# Component_VideoCallPageDoctor, modal", screen = h.Do("tap ANSWER"));
             Assert.Contains("PAT IENT  #lblPatient", screen);
@@ -87,19 +95,19 @@ namespace bridaNia.Tests
             Assert.False(string.IsNullOrEmpty(call.SessionID));
 
             SetStatus(h, doctor.AccessToken, call.UCID, ConsultationStatus.DoctorAcceptedCallRequest);
-            h.Do("wait 3");
+            WaitFor(h, s => Told(h, "[video] session " + call.SessionID + " started"));
             Assert.True(Told(h, "[video] session " + call.SessionID + " started"));
             Assert.Equal(ConsultationStatus.PatientHasJoined, Get(h, doctor.AccessToken, call.UCID).ConsultationStatus);
 
             // the doctor ends the call: the patient's call page closes
             SetStatus(h, doctor.AccessToken, call.UCID, ConsultationStatus.Completed);
-            Assert.Contains("# DashboardPageV3", h.Do("wait 3"));
+            Assert.Contains("# DashboardPageV3", WaitFor(h, s => s.Contains("# DashboardPageV3")));
             Assert.True(Told(h, "[video] session " + call.SessionID + " ended"));
 
             Call<Consultation>(h, "Consultation/AddDocument/" + call.UCID, doctor.AccessToken,
                 new Document { UDID = "document_1", Type = DocumentType.Script, UCID = call.UCID, Url = "", DtUtcCreated = DateTimeOffset.Now });
             var finished = Call<Consultation>(h, $"Consultation/{call.UCID}/SetStatusAmountAndCurrency?status=DoctorFinished&amount=300&currency=ZAR", doctor.AccessToken);
-            screen = h.Do("wait 16");
+            screen = WaitFor(h, s => s.Contains("popup"));
             Assert.Contains("# ConsultationCompletedPopup, popup", screen);
             Assert.Contains("COUGH  #lblCompleteConsultationReason\nCONSULTATION FEE\nZAR 300.00  #lblCost\nInvoice: " + finished.InvoiceID, screen);
             Assert.Equal(ConsultationStatus.Acknowledged, Get(h, patient.AccessToken, call.UCID).ConsultationStatus);
@@ -174,7 +182,7 @@ namespace bridaNia.Tests
             using var h = new Harness();
             var (patient, call) = IncomingCallAnswered(h);
             SetStatus(h, patient.AccessToken, call.UCID, ConsultationStatus.Ended);
-            var screen = h.Do("wait 3");
+            var screen = WaitFor(h, s => s.Contains("COMPLETE CONSULTATION"));
             Assert.Contains("# DrDashboardPage", screen);
             Assert.Contains("COMPLETE CONSULTATION\nPat\nIent\nSORE THROAT", screen);
             Assert.True(Told(h, "[video] session session-1 ended"));
@@ -186,7 +194,7 @@ namespace bridaNia.Tests
             using var h = new Harness();
             var (patient, call) = IncomingCallAnswered(h);
             h.Do("tap btnEndCallNow.png");
-            Assert.Contains("COMPLETE CONSULTATION", h.Do("wait 3"));
+            Assert.Contains("COMPLETE CONSULTATION", WaitFor(h, s => s.Contains("COMPLETE CONSULTATION")));
             var photo = Path.Combine(h.DataDirectory, "note.png");
             File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC"));
             h.Do("pick ratePicker ZAR 150", "tap SCRIPT", "photo " + photo, "tap SICK NOTE", "photo " + photo);
@@ -205,7 +213,8 @@ namespace bridaNia.Tests
         {
             using var h = new Harness();
             var (patient, call) = IncomingCallAnswered(h);
-            h.Do("tap btnEndCallNow.png", "wait 3");
+            h.Do("tap btnEndCallNow.png");
+            WaitFor(h, s => s.Contains("COMPLETE CONSULTATION"));
             var screen = h.Do("tap COMPLETE");
             Assert.DoesNotContain("COMPLETE CONSULTATION", screen);
             Assert.Contains("[list] 0 rows", screen);
