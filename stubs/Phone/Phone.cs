@@ -100,6 +100,8 @@ namespace PhoneStandIn
             Essentials.Platform.Tell = Tell;
             if (!string.IsNullOrEmpty(options.Azurite)) UseAzurite(options.Azurite, options.Settings);
             SetConstants(options.Settings);
+            // a phone starts with no popups left on screen by an earlier run in this process
+            while (Popups().Count > 0) PopPopup();
 
             var services = new Services(this);
             Device.PlatformServices = services;
