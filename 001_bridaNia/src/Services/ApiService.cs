@@ -243,9 +243,8 @@ namespace bridaNia.Services
                 {
                     tryCount++;
                     var apiResponse = await Api.GetTestLocationDetail(locationID, await AuthHelper.GetAuthTokenHeader());
-                    // The whole response, including its content, is serialised into the debug log
-                    // on every attempt.
-                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse));
+                    // The response content is serialised into the debug log on every attempt.
+                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse.Content));
 
                     switch (apiResponse.StatusCode)
                     {
@@ -574,9 +573,9 @@ namespace bridaNia.Services
                 {
                     tryCount++;
                     var apiResponse = await Api.CreateOrder(order, await AuthHelper.GetAuthTokenHeader());
-                    // The whole response is logged on every attempt, including ones that will be
+                    // The response content is logged on every attempt, including ones that will be
                     // retried.
-                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse));
+                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse.Content));
                     Logger.DebugMsg("ApiResponseStatusCode:" + apiResponse.StatusCode);
                     switch (apiResponse.StatusCode)
                     {
@@ -611,7 +610,7 @@ namespace bridaNia.Services
                     // The request object is built again on every attempt from the same url.
                     OcrRequest request = new OcrRequest() { Url = url };
                     var apiResponse = await Api.RequestOcr(request, await AuthHelper.GetAuthTokenHeader());
-                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse));
+                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse.Content));
                     Logger.DebugMsg("ApiResponseStatusCode:" + apiResponse.StatusCode);
                     switch (apiResponse.StatusCode)
                     {
@@ -652,7 +651,7 @@ namespace bridaNia.Services
                     // Success = false without sending a request.
                     TmManualBarcodeQuery query = new TmManualBarcodeQuery() { FirstName = name.Trim(), LastName = surname.Trim(), DateOfBirth = dob,OrderNumber = orderNumber };
                     var apiResponse = await Api.CheckForManualBarcode(query, await AuthHelper.GetAuthTokenHeader());
-                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse));
+                    Logger.DebugMsg("ApiResponse:" + JsonConvert.SerializeObject(apiResponse.Content));
                     Logger.DebugMsg("ApiResponseStatusCode:" + apiResponse.StatusCode);
                     switch (apiResponse.StatusCode)
                     {

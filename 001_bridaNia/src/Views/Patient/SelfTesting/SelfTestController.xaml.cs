@@ -266,12 +266,10 @@ namespace bridaNia.Views.Patient.SelfTesting
 					SetStageBar(2);
                     break;
 					
-				// The barcode screen shows step 2 here, while "2fa_ok" shows the same screen at
-				// step 1.
 				case "supplementary_userdetails_completed":
 					ComponentGrid.Children.Clear();
                     stepProgressGrid.IsVisible = true;
-					 SetStepBar(2);
+					 SetStepBar(1);
 					
 					ComponentGrid.Children.Add(new SelfTesting.Components.Component_ScanBarcode(this, selfTestRetr));
                     this.Title = "";

@@ -45,7 +45,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                 string dob = string.Format("{0:yyyy-MM-dd}", selfTest.UserProfile.DateOfBirth); // "2020-12-25";
 
                 string name = selfTest.UserProfile.Name;
-                string phone = selfTest.UserProfile.Name;
+                string phone = selfTest.UserProfile.Surname;
                 // Just the digits from the OrderNumber
                 string kitId = Regex.Replace(selfTest.Data.OrderNumber, "[^0-9.]", "");
 
