@@ -46,7 +46,7 @@ namespace PhoneStandIn
                 case "": case "screen": case "wait": return;
                 case "tap": Tap(Find(Unquote(rest), "button", "tap", "row")); return;
                 case "type": TypeInto(Find(name, "entry", "password", "editor"), Unquote(text)); return;
-                case "pick": Pick(Find(name, "picker", "date"), Unquote(text)); return;
+                case "pick": Pick(Find(name, "picker", "date", "stepper"), Unquote(text)); return;
                 case "back": RunApp(Back); return;
                 case "answer": RunApp(() => Answer(Unquote(rest))); return;
                 case "photo": case "scan": RunApp(() => Answer(Unquote(rest), verb)); return;
@@ -162,6 +162,13 @@ namespace PhoneStandIn
                     throw new PhoneInputException("pick DATEPICKER yyyy-MM-dd");
                 pick = () => datePicker.Date = date;
             }
+            else if (element is Stepper stepper)
+            {
+                // the +/- buttons: the stepper keeps its value within Minimum..Maximum
+                if (!double.TryParse(choice, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
+                    throw new PhoneInputException("pick STEPPER N");
+                pick = () => stepper.Value = value;
+            }
             else
             {
                 var picker = (Picker)element;
@@ -231,6 +238,7 @@ namespace PhoneStandIn
                 case Editor e: return "[editor] " + (string.IsNullOrEmpty(e.Text) ? "(" + e.Placeholder + ")" : "\"" + e.Text + "\"");
                 case Picker p: return "[picker] " + p.Title + ": " + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "-") + "  {" + string.Join(" | ", p.Items) + "}";
                 case DatePicker d: return "[date] " + d.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                case Stepper s: return "[stepper] " + s.Value.ToString(CultureInfo.InvariantCulture) + " (" + s.Minimum.ToString(CultureInfo.InvariantCulture) + " to " + s.Maximum.ToString(CultureInfo.InvariantCulture) + ")";
                 case Switch s: return "[switch] " + (s.IsToggled ? "on" : "off");
                 case CheckBox c: return "[check] " + (c.IsChecked ? "on" : "off");
                 case WebView w: return "[web] " + (w.Source as UrlWebViewSource)?.Url;
@@ -274,6 +282,7 @@ namespace PhoneStandIn
                 case Editor editor: Add("editor", editor.Placeholder); return;
                 case Picker picker: Add("picker", picker.Title); return;
                 case DatePicker _: Add("date", null); return;
+                case Stepper _: Add("stepper", null); return;
                 case Switch _: Add("switch", null); return;
                 case CheckBox _: Add("check", null); return;
                 case WebView _: Add("web", null); return;
