@@ -238,7 +238,7 @@ namespace PhoneStandIn
                 case Editor e: return "[editor] " + (string.IsNullOrEmpty(e.Text) ? "(" + e.Placeholder + ")" : "\"" + e.Text + "\"");
                 case Picker p: return "[picker] " + p.Title + ": " + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "-") + "  {" + string.Join(" | ", p.Items) + "}";
                 case DatePicker d: return "[date] " + d.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-                case Stepper st: return "[stepper] " + st.Value.ToString(CultureInfo.InvariantCulture);
+                case Stepper s: return "[stepper] " + s.Value.ToString(CultureInfo.InvariantCulture) + " (" + s.Minimum.ToString(CultureInfo.InvariantCulture) + " to " + s.Maximum.ToString(CultureInfo.InvariantCulture) + ")";
                 case Switch s: return "[switch] " + (s.IsToggled ? "on" : "off");
                 case CheckBox c: return "[check] " + (c.IsChecked ? "on" : "off");
                 case WebView w: return "[web] " + (w.Source as UrlWebViewSource)?.Url;
