@@ -86,6 +86,11 @@ namespace bridaNia
         {
         }
 
+        private void OnEndCall(object sender, EventArgs e)
+        {
+            CrossVonage.Current.EndSession();
+        }
+
         private void OnMessageReceived(string message)
         {
         }
