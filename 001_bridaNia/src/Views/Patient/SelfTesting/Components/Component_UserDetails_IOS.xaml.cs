@@ -30,7 +30,8 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
 
         public Component_UserDetails_IOS(SelfTestController _controller, SelfTest _selfTest)
         {
-            InitializeComponent();   
+            InitializeComponent();
+            lvCountries.ItemTemplate = new DataTemplate(new CountryCellTemplate().LoadDataTemplate);   
             controller = _controller;
             selfTest = _selfTest;
             InitPage();
