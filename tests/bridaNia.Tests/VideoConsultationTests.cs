@@ -44,6 +44,14 @@ namespace bridaNia.Tests
 
         static bool Told(Harness h, string text) => h.Phone.Told.Any(t => t.Contains(text));
 
+        /// <summary>A 1x1 PNG, the camera's photo of a script.</summary>
+        static string Photo(Harness h)
+        {
+            var photo = Path.Combine(h.DataDirectory, "note.png");
+            File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC"));
+            return photo;
+        }
+
         /// <summary>Lets the phone's timers run a second at a time until the other side's change shows (the apps poll).</summary>
         static string WaitFor(Harness h, Func<string, bool> shown, int seconds = 25)
         {
@@ -104,13 +112,20 @@ namespace bridaNia.Tests
             Assert.Contains("# DashboardPageV3", WaitFor(h, s => s.Contains("# DashboardPageV3")));
             Assert.True(Told(h, "[video] session " + call.SessionID + " ended"));
 
+            // the doctor's app uploads the script with its storage helper (J20) and adds it
+            var script = new bridaNia.Helpers.AzureScriptStorage().UploadImage(Photo(h)).Result;
             Call<Consultation>(h, "Consultation/AddDocument/" + call.UCID, doctor.AccessToken,
-                new Document { UDID = "document_1", Type = DocumentType.Script, UCID = call.UCID, Url = "", DtUtcCreated = DateTimeOffset.Now });
+                new Document { UDID = "document_1", Type = DocumentType.Script, UCID = call.UCID, Url = script, DtUtcCreated = DateTimeOffset.Now });
             var finished = Call<Consultation>(h, $"Consultation/{call.UCID}/SetStatusAmountAndCurrency?status=DoctorFinished&amount=300&currency=ZAR", doctor.AccessToken);
             screen = WaitFor(h, s => s.Contains("popup"));
             Assert.Contains("# ConsultationCompletedPopup, popup", screen);
             Assert.Contains("COUGH  #lblCompleteConsultationReason\nCONSULTATION FEE\nZAR 300.00  #lblCost\nInvoice: " + finished.InvoiceID, screen);
             Assert.Equal(ConsultationStatus.Acknowledged, Get(h, patient.AccessToken, call.UCID).ConsultationStatus);
+            // VIEW SCRIPT shows the script from storage
+            Assert.Contains("# ImageViewerPopup, popup", h.Do("tap VIEW SCRIPT"));
+            var shown = h.Phone.OnMain(() => ((Xamarin.Forms.Image)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().FindByName("imageControl")).Source);
+            Assert.Equal(script, ((Xamarin.Forms.UriImageSource)shown).Uri.ToString());
+            Assert.Equal(File.ReadAllBytes(Photo(h)), new HttpClient().GetByteArrayAsync(script).Result);
         }
 
         [Fact]
@@ -195,8 +210,7 @@ namespace bridaNia.Tests
             var (patient, call) = IncomingCallAnswered(h);
             h.Do("tap btnEndCallNow.png");
             Assert.Contains("COMPLETE CONSULTATION", WaitFor(h, s => s.Contains("COMPLETE CONSULTATION")));
-            var photo = Path.Combine(h.DataDirectory, "note.png");
-            File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC"));
+            var photo = Photo(h);
             h.Do("pick ratePicker ZAR 150", "tap SCRIPT", "photo " + photo, "tap SICK NOTE", "photo " + photo);
             var screen = h.Do("tap COMPLETE");
             Assert.DoesNotContain("COMPLETE CONSULTATION", screen);
@@ -206,6 +220,12 @@ namespace bridaNia.Tests
             var done = Call<Consultation>(h, "Consultation/CheckForCompletedPendingAck/" + patient.UUID, patient.AccessToken);
             Assert.Equal((call.UCID, 150.0, "ZAR"), (done.UCID, done.Amount, done.Currency));
             Assert.Equal(new[] { DocumentType.Script, DocumentType.SickNote }, done.Documents.Select(d => d.Type));
+            // both photos are in storage, where the documents' URLs point
+            foreach (var d in done.Documents)
+            {
+                Assert.StartsWith(Azurite.Url + "/devstoreaccount1/scripts/", d.Url);
+                Assert.Equal(File.ReadAllBytes(photo), new HttpClient().GetByteArrayAsync(d.Url).Result);
+            }
         }
 
         [Fact]
