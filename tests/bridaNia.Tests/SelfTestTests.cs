@@ -54,11 +54,17 @@ namespace bridaNia.Tests
             // The code the server "sent"; then the order's unused barcode is found for the patient without a scan.
             s = h.Do("type maskedCode2FA " + Sms(h, "+447700900123"));
             Assert.Contains("CONTROL LINE PHOTO", s);
-            h.Do("tap PHOTOGRAPH CONTROL LINE", "photo " + Image(h), "wait 6", "tap TAKE PHOTOGRAPH", "photo " + Image(h));
+            h.Do("tap PHOTOGRAPH CONTROL LINE", "photo " + Image(h), "wait 6", "tap TAKE PHOTOGRAPH", "photo " + Image(h, "test"));
             s = h.Do("tap TestNegative.png", "tap BtnConfirmSelection", "tap imgBtnSubmitTest.png");
-            // The photo uploads fail and are retried until blob storage is reachable; the test is still submitted.
             for (int i = 0; i < 60 && !s.Contains("UPLOADS COMPLETED"); i++) s = h.Do("wait 5");
             Assert.Contains("UPLOADS COMPLETED!", s);
+            // The submitted test holds the photos' URLs in storage.
+            var test = System.Text.Json.JsonDocument.Parse(h.Http.GetStringAsync("/_debug/selftests").Result).RootElement[0];
+            foreach (var (url, photo) in new[] { (test.GetProperty("controlUrl"), "photo"), (test.GetProperty("data").GetProperty("imageUrl"), "test") })
+            {
+                Assert.StartsWith(Azurite.Url + "/devstoreaccount1/testimage/", url.GetString());
+                Assert.Equal(File.ReadAllBytes(Path.Combine(h.DataDirectory, photo + ".png")), h.Http.GetByteArrayAsync(url.GetString()).Result);
+            }
             s = h.Do("tap BtnUploadOk", "wait 2");
             Assert.Contains("# TestNotificationPopup", s);
             Assert.Contains("NEGATIVE", s);
@@ -90,7 +96,10 @@ namespace bridaNia.Tests
             // This order has no barcode on record: the cassette is scanned, and a used or malformed one is refused.
             s = h.Do("tap SCAN CASSETTE QR CODE", "scan " + Image(h, "XYZ123"));
             Assert.Contains("[loading] Barcode Validation Failed", h.Phone.Told);
-            s = h.Do("tap SCAN CASSETTE QR CODE", "scan " + Image(h, "COV555000111"));
+            // The barcode assistant uploads its photo and the server reads it: a grey photo offers TRY AGAIN, a barcode goes on.
+            s = h.Do("tap HAVING TROUBLE SCANNING?  TAP HERE FOR ASSISTANCE", "tap TAKE PHOTOGRAPH", "photo " + Image(h));
+            Assert.Contains("#btnTryAgain", s);
+            s = h.Do("tap TRY AGAIN", "photo " + Image(h, "COV555000111"));
             Assert.Contains("CONTROL LINE PHOTO", s);
             // Leaving and reopening resumes at the stored step; cancelling removes it.
             Assert.Contains("RESUME SELF-TEST", h.Do("back"));
