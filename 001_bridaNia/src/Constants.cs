@@ -17,6 +17,7 @@ namespace bridaNia
         public static string ScriptStorageConnectionString = "DefaultEndpointsProtocol=https;AccountName=samplestorageaccount;AccountKey=YOUR_ACCOUNT_KEY;EndpointSuffix=core.windows.net";
         public static string SelfTestStorageUrl = "https://blobstore.example/testimage/";
         public static string SelfTestStorageSas = "YOUR_SAS_TOKEN";
+        public static string FaceApiUrl = "https://face-detect.example/face/v1.0/detect";
         public static bool InPreAPIUpdatePeriod = false;
 
         /// <summary>

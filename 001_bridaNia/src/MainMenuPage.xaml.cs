@@ -121,6 +121,10 @@ namespace bridaNia
                 var user = UserMethods.GetCurrentUser();
                 lblName.Text = user.Name.ToUpper() + " " + user.Surname.ToUpper();
             });
+            MessagingCenter.Subscribe<EditProfilePageAndroid> (this, "UserProfileUpdated", (sender) => {
+                var user = UserMethods.GetCurrentUser();
+                lblName.Text = user.Name.ToUpper() + " " + user.Surname.ToUpper();
+            });
         }
 
         async void UpdateMenuItemsForRegion()

@@ -42,7 +42,7 @@ namespace bridaNia
         {
             // Subscriptions are never removed, so this page keeps receiving both messages for as
             // long as it lives.
-            MessagingCenter.Subscribe<EditProfilePage>(this, "ProfilePicChanged", (sender) =>
+            MessagingCenter.Subscribe<Views.Patient.Popups.SetProfileImagePopup>(this, "AvatarUpdated", (sender) =>
             {
                 LoadProfileImage();
             });

@@ -356,12 +356,17 @@ namespace PhoneStandIn
 
         static readonly MethodInfo NameOfMethod = typeof(NameScope).GetMethod("NameOf", BindingFlags.Instance | BindingFlags.NonPublic);
 
-        /// <summary>The x:Name XAML gave the element: XF keeps it only in the name scope of the XAML root it belongs to.</summary>
+        /// <summary>The x:Name XAML gave the element: XF keeps it only in the name scope of the XAML root it belongs to.
+        /// A page built in code names its elements by the fields that hold them.</summary>
         static string NameOf(Element element)
         {
             for (var e = element; e != null; e = e.Parent)
                 if (NameScope.GetNameScope(e) is NameScope scope && NameOfMethod.Invoke(scope, new object[] { element }) is string name)
                     return name;
+            for (var e = element.Parent; e != null; e = e.Parent)
+                if (e is Page page)
+                    return page.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .FirstOrDefault(f => typeof(Element).IsAssignableFrom(f.FieldType) && f.GetValue(page) == element)?.Name;
             return null;
         }
 

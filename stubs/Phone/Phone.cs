@@ -260,7 +260,11 @@ namespace PhoneStandIn
                 foreach (var popup in Popups())
                     Chain(popup, now);
                 if (now.SequenceEqual(shown))
+                {
+                    foreach (var page in shown)
+                        LoadWebViews(page);
                     return;
+                }
                 var before = shown;
                 shown = now;
                 foreach (var page in Enumerable.Reverse(before).Except(now))
@@ -268,6 +272,37 @@ namespace PhoneStandIn
                 foreach (var page in now.Except(before))
                     page.SendAppearing();
             }
+        }
+
+        readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, WebViewSource> loaded = new System.Runtime.CompilerServices.ConditionalWeakTable<WebView, WebViewSource>();
+
+        /// <summary>A web view on screen loads each address it is given, as a phone's browser does, and says when it has (Navigated).</summary>
+        void LoadWebViews(Element element)
+        {
+            if (element is WebView web && web.Source is UrlWebViewSource source && !string.IsNullOrEmpty(source.Url)
+                && (!loaded.TryGetValue(web, out var last) || last != source))
+            {
+                loaded.AddOrUpdate(web, source);
+                Load(web, source);
+            }
+            foreach (var child in element.LogicalChildren)
+                LoadWebViews(child);
+        }
+
+        async void Load(WebView web, UrlWebViewSource source)
+        {
+            var result = WebNavigationResult.Success;
+            try
+            {
+                using var http = new HttpClient();
+                (await http.GetAsync(source.Url)).EnsureSuccessStatusCode();
+            }
+            catch (Exception e) when (e is HttpRequestException || e is InvalidOperationException || e is TaskCanceledException)
+            {
+                result = WebNavigationResult.Failure;
+                Tell("[web] " + source.Url + " did not load: " + e.Message);
+            }
+            ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, source.Url, result));
         }
 
         /// <summary>The page the person sees under any popups: the top modal, else the main page.</summary>
@@ -389,7 +424,7 @@ namespace PhoneStandIn
                 using var http = new HttpClient();
                 return new MemoryStream(await http.GetByteArrayAsync(uri, cancellationToken));
             }
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the phone stand-in");
+            public IIsolatedStorageFile GetUserStoreForApplication() => new Store();
             public void OpenUriAction(Uri uri) => phone.Tell("[open] " + uri);
             public void QuitApplication()
             {
@@ -399,6 +434,19 @@ namespace PhoneStandIn
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
 
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+
+            /// <summary>The app's isolated storage (Xamarin.Forms keeps its image cache there): a folder in the phone's data folder.</summary>
+            class Store : IIsolatedStorageFile
+            {
+                static string Full(string path) => Path.Combine(Essentials.Platform.DataDirectory ?? Path.GetTempPath(), "isolated", path);
+                public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+                public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+                public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+                public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+                public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+                public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                    Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+            }
 
             // Application.Properties, kept in the data folder as a phone keeps them.
             static string PropertiesFile => Path.Combine(Directory.CreateDirectory(Essentials.Platform.DataDirectory).FullName, "properties.json");

@@ -62,6 +62,7 @@ namespace Server
         public readonly HashSet<string> UsedBarcodes = new HashSet<string>();
         public readonly Dictionary<string, SelfTest> SelfTests = new Dictionary<string, SelfTest>();
         public readonly Dictionary<string, Consultation> Consultations = new Dictionary<string, Consultation>();
+        public readonly Dictionary<string, AcuityAppointment> Appointments = new Dictionary<string, AcuityAppointment>();
 
         public State(string seedPath)
         {

@@ -30,7 +30,7 @@ namespace bridaNia.Views.Patient.Popups
         private string _uuid = "";
 
         private string _SubscriptionKey = "<FACE_API_SUBSCRIPTION_KEY>";
-        private string _UriBase = "https://face-detect.example/face/v1.0/detect";
+        private string _UriBase = Constants.FaceApiUrl;
 
         public SetProfileImagePopup(bool isUpdate, string uuid)
         {
