@@ -398,19 +398,6 @@ namespace PhoneStandIn
             protected override void DisableTimer() => running = false;
         }
 
-        /// <summary>The app's own storage (Xamarin.Forms caches images from URLs there): a folder in the phone's data folder.</summary>
-        class Store : IIsolatedStorageFile
-        {
-            static string Full(string path) => Path.Combine(Essentials.Platform.DataDirectory, "IsolatedStorage", path);
-            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
-            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
-                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
-        }
-
         class Services : IPlatformServices, ISystemResourcesProvider, IDeserializer
         {
             readonly Phone phone;
