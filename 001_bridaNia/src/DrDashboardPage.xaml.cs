@@ -423,6 +423,34 @@ namespace bridaNia
                 Device.BeginInvokeOnMainThread(() => {
                 });
             });
+
+            MessagingCenter.Subscribe<MainMenuPageD>(this, "SetOnlineStatus", (sender) =>
+            {
+                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                if (btnOnline.IsVisible)
+                    ButtonOnline_Clicked(sender, EventArgs.Empty);
+                else
+                    ButtonOffline_Clicked(sender, EventArgs.Empty);
+            });
+
+            MessagingCenter.Subscribe<MainMenuPageD>(this, "EditProfile", (sender) =>
+            {
+                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                if (DeviceInfo.Platform == DevicePlatform.iOS)
+                {
+                    Navigation.PushAsync(new EditProfilePage());
+                }
+                else
+                {
+                    Navigation.PushAsync(new EditProfilePageAndroid());
+                }
+            });
+
+            MessagingCenter.Subscribe<MainMenuPageD>(this, "Appointment", async (sender) =>
+            {
+                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                Navigation.PushAsync(new Views.AppointmentsPage(await new AcuityService().GetAllAcuityAppointmentsForUUIDAsync(await UserMethods.GetUserUUIDAsync())));
+            });
         }
 
         async void InitIncomingCallSetup(bool isCovid)

@@ -2,11 +2,15 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Essentials = Xamarin.Essentials;
 
 namespace PhoneStandIn
 {
@@ -288,7 +292,10 @@ namespace PhoneStandIn
                 case CheckBox _: Add("check", null); return;
                 case WebView _: Add("web", null); return;
                 case ActivityIndicator indicator: if (indicator.IsRunning) Add("busy", null); return;
-                case Image image: if (tappable) Add("tap", FileOf(image.Source)); return;
+                case Image image:
+                    if (tappable) Add("tap", FileOf(image.Source));
+                    else if (Shown(image.Source) is string shown) Add("image", shown);
+                    return;
                 case ListView list:
                     Add("list", null);
                     Walk(list.HeaderElement, depth + 1, items);
@@ -353,6 +360,22 @@ namespace PhoneStandIn
         }
 
         static string FileOf(ImageSource source) => (source as FileImageSource)?.File ?? (source as UriImageSource)?.Uri?.ToString();
+
+        /// <summary>A picture that is not the app's own art: its address or file. One made from a stream (a QR code)
+        /// is written to a file in the data folder, named by its content, so that another phone can scan it.</summary>
+        static string Shown(ImageSource source)
+        {
+            if (source is StreamImageSource streamSource && streamSource.Stream?.Invoke(CancellationToken.None).Result is Stream stream)
+            {
+                using var data = new MemoryStream();
+                stream.CopyTo(data);
+                var file = Path.Combine(Directory.CreateDirectory(Essentials.Platform.DataDirectory).FullName, "image-" + Convert.ToHexString(MD5.HashData(data.ToArray())));
+                File.WriteAllBytes(file, data.ToArray());
+                return file;
+            }
+            var name = FileOf(source);
+            return source is UriImageSource || name != null && Path.IsPathRooted(name) && File.Exists(name) ? name : null;
+        }
 
         static readonly MethodInfo NameOfMethod = typeof(NameScope).GetMethod("NameOf", BindingFlags.Instance | BindingFlags.NonPublic);
 

@@ -96,6 +96,8 @@ namespace PhoneStandIn
                 ? Essentials.DevicePlatform.iOS : Essentials.DevicePlatform.Android;
             if (!string.IsNullOrEmpty(options.DataDirectory))
                 Essentials.Platform.DataDirectory = Path.GetFullPath(options.DataDirectory);
+            // the app's LocalApplicationData (downloaded avatars) is a folder in the data folder, not one every phone shares
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Essentials.Platform.DataDirectory, "local")).FullName);
             Essentials.Platform.Ask = Ask;
             Essentials.Platform.Tell = Tell;
             if (!string.IsNullOrEmpty(options.Azurite)) UseAzurite(options.Azurite, options.Settings);

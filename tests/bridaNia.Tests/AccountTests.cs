@@ -73,6 +73,22 @@ namespace bridaNia.Tests
             Assert.Contains("# SelfTestController", h.Do("menu", "tap menuSelfTesting"));
             Assert.Contains("# EditProfilePageAndroid", h.Do("menu", "tap menuEditProfile"));
         }
+
+        [Fact]
+        public void DoctorMenuSetsTheStatusEditsTheProfileAndListsAppointments()
+        {
+            using var h = new Harness();
+            h.Http.PostAsync("/_debug/appointment", new StringContent("{\"email\":\"doctor@bridania.example\",\"type\":\"Follow-up\",\"datetime\":\"2030-01-02T10:00:00Z\"}", System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            h.Start("iOS");
+            h.LogIn("doctor@bridania.example", "Doctor123!");
+            Assert.Contains("#btnOnline", h.Do("menu", "tap menuStatus"));
+            Assert.Contains("#btnOnline", h.Start("iOS").Screen());
+            Assert.Contains("# EditProfilePage", h.Do("menu", "tap lblTapToEdit"));
+            Assert.Contains("Follow-up", h.Do("back", "menu", "tap menuAppointment"));
+            h.Start("Android");
+            Assert.Contains("# EditProfilePageAndroid", h.Do("menu", "tap TAP TO EDIT YOUR PROFILE"));
+            Assert.Contains("DR. GREGORY MOKOENA", h.Do("type entryRegistrationName Gregory", "tap Button_SaveChanges", "wait 2", "menu"));
+        }
     
         [Fact]
         public void AnExpiredAccessTokenIsRefreshedAndTheCallRetried()

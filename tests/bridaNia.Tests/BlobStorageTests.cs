@@ -80,15 +80,10 @@ namespace bridaNia.Tests
             var local = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Path.GetFileName(avatar));
             Assert.False(File.Exists(local));
             Assert.Contains("# DrDashboardPage", h.Do("tap LOGIN", "type entryLoginEmail doctor@bridania.example", "type entryLoginPassword Doctor123!", "tap btnLoginUser"));
-            // The dashboard refreshes the user without waiting; it shows the avatar once downloaded.
-            string Shown() => h.Phone.OnMain(() =>
-            {
-                var page = ((MasterDetailPage)h.Phone.App.MainPage).Detail;
-                while (page is IPageContainer<Page> container) page = container.CurrentPage;
-                return (page.FindByName<Image>("circleImageAvatar").Source as FileImageSource)?.File;
-            });
-            for (int i = 0; i < 20 && Shown() != local; i++) h.Do("wait 1");
-            Assert.Equal(local, Shown());
+            // The dashboard refreshes the user without waiting; it shows the avatar once downloaded, from the phone's data folder.
+            Assert.StartsWith(h.DataDirectory, local);
+            for (int i = 0; i < 20 && !h.Phone.Screen().Contains("[image] " + local + "  #circleImageAvatar"); i++) h.Do("wait 1");
+            Assert.Contains("[image] " + local + "  #circleImageAvatar", h.Phone.Screen());
             Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(local));
             File.Delete(local);
         }

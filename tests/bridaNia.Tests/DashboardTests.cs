@@ -248,8 +248,8 @@ namespace bridaNia.Tests
         public void J13GatekeeperScansTheQrTheAppShows()
         {
             using var h = Patient(out _, (h, me) => Result(h, me, me, "Positive"));
-            h.Do("tap ButtonClose", "tap QR CODE");
-            var qr = Png(h, Named<Syncfusion.SfBarcode.XForms.SfBarcode, string>(h, "QrCode", q => q.Text));
+            // the file of the QR code the popup shows
+            var qr = System.Text.RegularExpressions.Regex.Match(h.Do("tap ButtonClose", "tap QR CODE"), @"\[image\] (\S+)").Groups[1].Value;
             h.Start("Android", ("Lite", "False")); // the other phone: the popup is not closed, so its code stays valid
             var s = h.Do("menu", "tap menuScanner", "scan " + qr);
             Assert.Contains("# QRVerificationPopup", s);

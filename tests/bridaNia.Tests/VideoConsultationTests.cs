@@ -122,9 +122,9 @@ namespace bridaNia.Tests
             Assert.Contains("COUGH  #lblCompleteConsultationReason\nCONSULTATION FEE\nZAR 300.00  #lblCost\nInvoice: " + finished.InvoiceID, screen);
             Assert.Equal(ConsultationStatus.Acknowledged, Get(h, patient.AccessToken, call.UCID).ConsultationStatus);
             // VIEW SCRIPT shows the script from storage
-            Assert.Contains("# ImageViewerPopup, popup", h.Do("tap VIEW SCRIPT"));
-            var shown = h.Phone.OnMain(() => ((Xamarin.Forms.Image)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().FindByName("imageControl")).Source);
-            Assert.Equal(script, ((Xamarin.Forms.UriImageSource)shown).Uri.ToString());
+            var shown = h.Do("tap VIEW SCRIPT");
+            Assert.Contains("# ImageViewerPopup, popup", shown);
+            Assert.Contains("[image] " + script + "  #imageControl", shown);
             Assert.Equal(File.ReadAllBytes(Photo(h)), new HttpClient().GetByteArrayAsync(script).Result);
         }
 
