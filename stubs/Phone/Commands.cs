@@ -369,12 +369,13 @@ namespace PhoneStandIn
             {
                 using var data = new MemoryStream();
                 stream.CopyTo(data);
-                var file = Path.Combine(Directory.CreateDirectory(Essentials.Platform.DataDirectory).FullName, "image-" + Convert.ToHexString(MD5.HashData(data.ToArray())));
-                File.WriteAllBytes(file, data.ToArray());
+                var bytes = data.ToArray();
+                var file = Path.Combine(Directory.CreateDirectory(Essentials.Platform.DataDirectory).FullName, "image-" + Convert.ToHexString(MD5.HashData(bytes)));
+                File.WriteAllBytes(file, bytes);
                 return file;
             }
             var name = FileOf(source);
-            return source is UriImageSource || name != null && Path.IsPathRooted(name) && File.Exists(name) ? name : null;
+            return source is UriImageSource || Path.IsPathRooted(name) && File.Exists(name) ? name : null;
         }
 
         static readonly MethodInfo NameOfMethod = typeof(NameScope).GetMethod("NameOf", BindingFlags.Instance | BindingFlags.NonPublic);

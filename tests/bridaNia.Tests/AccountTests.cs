@@ -1,3 +1,4 @@
+using System.Net.Http.Json;
 using Xunit;
 
 namespace bridaNia.Tests
@@ -78,7 +79,7 @@ namespace bridaNia.Tests
         public void DoctorMenuSetsTheStatusEditsTheProfileAndListsAppointments()
         {
             using var h = new Harness();
-            h.Http.PostAsync("/_debug/appointment", new StringContent("{\"email\":\"doctor@bridania.example\",\"type\":\"Follow-up\",\"datetime\":\"2030-01-02T10:00:00Z\"}", System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            h.Http.PostAsJsonAsync("/_debug/appointment", new { email = "doctor@bridania.example", type = "Follow-up", datetime = DateTimeOffset.UtcNow.AddDays(3) }).Result.EnsureSuccessStatusCode();
             h.Start("iOS");
             h.LogIn("doctor@bridania.example", "Doctor123!");
             Assert.Contains("#btnOnline", h.Do("menu", "tap menuStatus"));
