@@ -627,8 +627,8 @@ namespace bridaNia
             _busyWithIncomingRequestCheck = false;
             _busyWithConsultationInProgress = false;
 
-            // _ucid is the consult the fee is charged to, while consultation (set below) is what
-            // the script and sick note uploads attach to.
+            // _ucid is the consult the fee is charged to and the one the script and sick note
+            // uploads attach to.
             _ucid = ucid;
 
             var consult = await ApiService.GetConsultation(ucid);
@@ -664,8 +664,8 @@ namespace bridaNia
 
                 double price = 0.00;
 
-                // Throws if no rate is picked; the empty catch then swallows it and the code after
-                // the try still resets the form without saving the fee.
+                // Throws if no rate is picked; the catch then tells the doctor and leaves the form
+                // open without saving the fee.
                 var rateString = ratePicker.SelectedItem.ToString();
 
                 // The fee is taken from the picker text: text containing "300" gives 300, text
@@ -700,10 +700,11 @@ namespace bridaNia
 
             } catch(Exception)
             {
-
+                UserDialogs.Instance.HideLoading();
+                await DisplayAlert("Consultation", "The consultation could not be completed. Please select a rate and try again.", "OK");
+                return;
             }
-            // Runs whether or not the try succeeded, so the list refreshes and the form closes
-            // even after a failure.
+            // Runs only after the try succeeded, so the list refreshes and the form closes.
             this.UpdateConsultations("all");
 
             UserDialogs.Instance.HideLoading();
@@ -761,9 +762,9 @@ namespace bridaNia
             document.Url = scriptUrl;
             document.Type = DocumentType.Script;
             document.DtUtcCreated = DateTimeOffset.Now;
-            // Uses the consultation field, which CompleteConsultationCallDialog set, so uploads go
+            // Uses _ucid, which CompleteConsultationCallDialog set, so uploads go
             // to the consult being completed.
-            document.UCID = consultation.UCID;
+            document.UCID = _ucid;
             // The "document_" prefix plus a fresh GUID gives each upload its own id, so repeating
             // a capture adds another document rather than replacing the first.
             document.UDID = "document_" + System.Guid.NewGuid().ToString();
@@ -810,7 +811,7 @@ namespace bridaNia
             document.Url = sickNoteUrl;
             document.Type = DocumentType.SickNote;
             document.DtUtcCreated = DateTimeOffset.Now;
-            document.UCID = consultation.UCID;
+            document.UCID = _ucid;
             document.UDID = "document_" + System.Guid.NewGuid().ToString();
 
             await ApiService.AddDocumentToConsultation(document.UCID, document);

@@ -229,14 +229,30 @@ namespace bridaNia.Tests
         }
 
         [Fact]
+        public void J20_ACallArrivingWhileCompletingLeavesTheScriptWithTheCompletedConsultation()
+        {
+            using var h = new Harness();
+            var (patient, call) = IncomingCallAnswered(h);
+            h.Do("tap btnEndCallNow.png");
+            WaitFor(h, s => s.Contains("COMPLETE CONSULTATION"));
+            var again = Call<Consultation>(h, "Consultation", patient.AccessToken, new Consultation { Doctor = call.Doctor, Patient = call.Patient,
+                StatedReason = "FEVER", SessionID = "session-2", Type = ConsultationType.Now, ConsultationStatus = ConsultationStatus.Initiated });
+            WaitFor(h, s => s.Contains("FEVER"));
+            h.Do("pick ratePicker ZAR 150", "tap SCRIPT", "photo " + Photo(h), "tap COMPLETE");
+            Assert.Equal(DocumentType.Script, Get(h, patient.AccessToken, call.UCID).Documents.Single().Type);
+            Assert.Empty(Get(h, patient.AccessToken, again.UCID).Documents);
+        }
+
+        [Fact]
         public void J20_NoFeePickedLeavesTheConsultationUnfinished()
         {
             using var h = new Harness();
             var (patient, call) = IncomingCallAnswered(h);
             h.Do("tap btnEndCallNow.png");
             WaitFor(h, s => s.Contains("COMPLETE CONSULTATION"));
-            var screen = h.Do("tap COMPLETE");
-            Assert.DoesNotContain("COMPLETE CONSULTATION", screen);
+            Assert.Contains("? alert: Consultation - The consultation could not be completed. Please select a rate and try again.", h.Do("tap COMPLETE"));
+            var screen = h.Do("answer");
+            Assert.Contains("COMPLETE CONSULTATION", screen);
             Assert.Contains("[list] 0 rows", screen);
             Assert.Equal(ConsultationStatus.Completed, Get(h, patient.AccessToken, call.UCID).ConsultationStatus);
         }
