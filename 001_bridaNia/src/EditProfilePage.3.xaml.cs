@@ -20,9 +20,8 @@ namespace bridaNia
                 entryRegistrationName.Text = user.Name;
                 entryRegistrationSurname.Text = user.Surname;
                 entryRegistrationEmail.Text = user.Email;
-                // DateOfBirth is nullable; Value throws when it is missing, and the empty catch
-                // then leaves the remaining fields unset.
-                dobPicker.Date = user.DateOfBirth.Value;
+                // DateOfBirth is nullable; when it is missing the picker shows today's date.
+                dobPicker.Date = user.DateOfBirth ?? DateTime.Today;
                 genderPicker.SelectedItem = user.Gender;
                 entryRegistrationEmail.Opacity = 0.5;
                 entryRegistrationEmail.IsEnabled = false;
@@ -52,6 +51,7 @@ namespace bridaNia
             }
             catch (Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine(ex);
             }
         }
 
@@ -66,7 +66,7 @@ namespace bridaNia
                 entryRegistrationSurname.Text = _selectedSubProfile.Surname;
                 // Dependents show the primary user's email, kept read-only.
                 entryRegistrationEmail.Text = user.Email;
-                dobPicker.Date = _selectedSubProfile.DateOfBirth.Value;
+                dobPicker.Date = _selectedSubProfile.DateOfBirth ?? DateTime.Today;
                 genderPicker.SelectedItem = _selectedSubProfile.Gender;
                 entryRegistrationEmail.Opacity = 1;
                 dobPicker.TextColor = Color.Black;
@@ -81,6 +81,7 @@ namespace bridaNia
             }
             catch (Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine(ex);
             }
         }
     }
