@@ -261,6 +261,8 @@ namespace bridaNia
 
         private async void StartNewProfile()
         {
+            dobPicker.Date = DateTime.Today;
+            genderPicker.SelectedIndex = -1;
             dobPicker.TextColor = Color.Transparent;
             genderPicker.TextColor = Color.Transparent;
             entryRegistrationEmail.IsEnabled = false;
@@ -288,7 +290,7 @@ namespace bridaNia
             if (_profileType == ProfileType.SubUser)
             {
                 IsMyProfile = false;
-                theDate = _selectedSubProfile.UUID;
+                theDate = _selectedSubProfile?.UUID;
                 User ThisUser = UserMethods.GetCurrentUser();
                 foreach (SubProfile s in ThisUser.SubProfiles)
                 {
@@ -312,6 +314,8 @@ namespace bridaNia
 
         private void GenderPicker_OnSelectedIndexChanged(object sender, EventArgs e)
         {
+            if ((sender as Picker).SelectedIndex < 0)
+                return;
             genderPicker.Title = (sender as Picker).SelectedItem.ToString();
             genderPicker.TextColor = Color.Black;
         }
@@ -335,14 +339,15 @@ namespace bridaNia
                 else
                 {
                     if(_isNewProfile)
-                        CreateSubUser();
+                        await CreateSubUser();
                     else
-                        UpdateSubUser();
+                        await UpdateSubUser();
                 }
             }
             catch (Exception Ex)
             {
                 Logger.Exception(Ex, "SaveChangesButtonClicked (UpdateProfile)");
+                busyindicator.IsBusy = false;
             }
         }
 
@@ -359,7 +364,7 @@ namespace bridaNia
                 u.Email = entryRegistrationEmail.Text.ToLower();
                 u.Name = entryRegistrationName.Text;
                 u.Surname = entryRegistrationSurname.Text;
-                u.DateOfBirth = dobPicker.Date;
+                u.DateOfBirth = new DateTime(dobPicker.Date.Year, dobPicker.Date.Month, dobPicker.Date.Day, 11,59,59);
                 u.Gender = genderPicker.SelectedItem.ToString();
 
                 updatedUser = await ApiService.UpdateUser(u);

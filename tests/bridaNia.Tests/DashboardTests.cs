@@ -130,7 +130,7 @@ namespace bridaNia.Tests
         public void J8AddASubProfileThenEditIt()
         {
             using var h = Patient(out var me, platform: "iOS");
-            var s = h.Do("tap EDIT PROFILE", "tap Add Profile +", "type entryRegistrationName Kid", "type entryRegistrationSurname Ient",
+            var s = h.Do("tap EDIT PROFILE", "tap Add Profile +", "tap GridAvatar", "type entryRegistrationName Kid", "type entryRegistrationSurname Ient",
                 "pick dobPicker 2015-02-03", "pick genderPicker Male", "tap Button_SaveChanges", "wait 2");
             Assert.Contains("[tap] Kid", s);
             var kid = User(h, me).GetProperty("subProfiles")[0];
