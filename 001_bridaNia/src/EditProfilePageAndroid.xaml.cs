@@ -109,11 +109,10 @@ namespace bridaNia
 
 
 
-                // A null or malformed avatar URL throws inside SwitchProfileImageTo and falls back
-                // to the initials avatar.
+                // A null or malformed avatar URL falls back to the initials avatar.
                 try
                 {
-                    SwitchProfileImageTo(currentUser.Avatar);
+                    SwitchProfileImageTo(Uri.TryCreate(currentUser.Avatar, UriKind.Absolute, out _) ? currentUser.Avatar : "default");
                 }
                 catch (Exception)
                 {
@@ -355,15 +354,22 @@ namespace bridaNia
             }
             else
             {
-                if (_isNewProfile)
+                try
                 {
-                    // The sub-profile calls are not awaited, so this handler returns before the
-                    // save finishes.
-                    CreateSubUser();
+                    if (_isNewProfile)
+                    {
+                        // The sub-profile save is awaited so a failure is reported here.
+                        await CreateSubUser();
+                    }
+                    else
+                    {
+                        await UpdateSubUser();
+                    }
                 }
-                else
+                catch (Exception)
                 {
-                    UpdateSubUser();
+                    busyindicator.IsBusy = false;
+                    await DisplayAlert("Error", "Error saving this profile", "Ok");
                 }
 
             }
@@ -382,7 +388,7 @@ namespace bridaNia
             toBeSavedUser.Name = entryRegistrationName.Text;
             toBeSavedUser.Surname = entryRegistrationSurname.Text;
 
-            toBeSavedUser.DateOfBirth = dobPicker.Date;
+            toBeSavedUser.DateOfBirth = new DateTime(dobPicker.Date.Year, dobPicker.Date.Month, dobPicker.Date.Day, 11, 59, 59);
             toBeSavedUser.Gender = (genderPicker.SelectedItem).ToString();
 
 
@@ -464,8 +470,8 @@ namespace bridaNia
             toBeSavedUser.Email = entryRegistrationEmail.Text.ToLower();
             toBeSavedUser.Name = entryRegistrationName.Text;
             toBeSavedUser.Surname = entryRegistrationSurname.Text;
-            // Only the picked calendar day is kept, and the time is set to 11:59:59 (before noon);
-            // UpdateSubUser sends dobPicker.Date unchanged instead.
+            // Only the picked calendar day is kept, and the time is set to 11:59:59 (before noon),
+            // as UpdateSubUser does.
             DateTime dateOfBirth = new DateTime(dobPicker.Date.Year, dobPicker.Date.Month, dobPicker.Date.Day, 11, 59, 59);
             toBeSavedUser.DateOfBirth = dateOfBirth;
             toBeSavedUser.Gender = (genderPicker.SelectedItem).ToString();
@@ -540,7 +546,7 @@ namespace bridaNia
             // stored the same way as a new sub-profile's.
             DateTime dateOfBirth = new DateTime(dobPicker.Date.Year, dobPicker.Date.Month, dobPicker.Date.Day, 11, 59, 59);
             toBeSavedUser.DateOfBirth = dateOfBirth;
-            toBeSavedUser.Gender = (genderPicker.SelectedItem).ToString();
+            toBeSavedUser.Gender = genderPicker.SelectedItem?.ToString();
 
 
             try
