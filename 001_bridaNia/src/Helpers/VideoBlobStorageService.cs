@@ -38,7 +38,8 @@ namespace bridaNia.Helpers
 			}
 			catch (Exception ex)
 			{
-
+				Logger.DebugMsg(string.Format("Upload failed: {0}", ex.Message));
+				throw;
 			}
 
 			return fileName;
