@@ -284,7 +284,7 @@ namespace bridaNia.Tests
         {
             using var h = Patient(out _);
             string Web(params string[] commands) => h.Do(commands).Split('\n').First(l => l.StartsWith("[web] ")).Substring(6).Split("  #")[0];
-            Assert.Equal(h.Url + "/files/bookings.html?firstName=Pat&lastName=Ient&email=pat@x.example", Web("tap BOOKINGS"));
+            Assert.Equal(h.Url + "/files/bookings.html?firstName=Pat&lastName=Ient&email=pat%40x.example", Web("tap BOOKINGS"));
             Assert.Equal(h.Url + "/files/tests2go.html", Web("back", "tap TESTS2GO"));
             Assert.Equal(h.Url + "/files/trip_cover.html", Web("back", "tap NORTHWIND TRIP COVER"));
             Assert.Equal(h.Url + "/files/bookings.html", Web("back", "menu", "tap menuBookings"));
@@ -307,7 +307,7 @@ namespace bridaNia.Tests
             var id = h.Http.PostAsJsonAsync("/_debug/appointment", new { email = Email, phone = "+447700900123", datetime = DateTimeOffset.UtcNow.AddDays(3),
                 forms = new[] { new { name = "Personal Information", values = new[] { new { fieldId = 77, value = "AB123456" } } } } }).Result.Content.ReadAsStringAsync().Result;
             var s = h.Do("push type=AcuityUpdate data_body=" + id, "tap BOOKINGS");
-            Assert.Contains("email=pat@x.example&phone=+447700900123&field:77=AB123456", s);
+            Assert.Contains("email=pat%40x.example&phone=%2B447700900123&field:77=AB123456", s);
         }
     }
 }

@@ -36,9 +36,9 @@ namespace bridaNia.Views
 
             var user = UserMethods.GetCurrentUser();
             string urlVal = await SystemMethods.FetchSystemUrlAsync("acuity_url");
-            // Values are inserted without URL encoding, so a space or ampersand in a name or email
-            // changes the query string.
-            urlVal = $"{urlVal}?firstName={user.Name}&lastName={user.Surname}&email={user.Email}";
+            // Name and email values are URL encoded so that a space or ampersand in them
+            // does not change the query string.
+            urlVal = $"{urlVal}?firstName={Uri.EscapeDataString(user.Name ?? string.Empty)}&lastName={Uri.EscapeDataString(user.Surname ?? string.Empty)}&email={Uri.EscapeDataString(user.Email ?? string.Empty)}";
 
             var acuityService = new AcuityService();
             var lastAcuityCreated = await acuityService.GetLastAcuityAppointmentFromSecureStorageAsync();
@@ -57,7 +57,7 @@ namespace bridaNia.Views
 
             if (lastAcuityCreated != null && !needToCreateNew) 
             {
-                urlVal = $"{urlVal}&phone={lastAcuityCreated.Phone}";
+                urlVal = $"{urlVal}&phone={Uri.EscapeDataString(lastAcuityCreated.Phone ?? string.Empty)}";
 
                 foreach (var form in lastAcuityCreated.Forms)
                 {
@@ -65,7 +65,7 @@ namespace bridaNia.Views
                     if (form.Name == "Personal Information")
                     {
                         foreach (var val in form.Values)
-                            urlVal += $"&field:{val.FieldId}={val.Value}";
+                            urlVal += $"&field:{val.FieldId}={Uri.EscapeDataString(val.Value ?? string.Empty)}";
                     }
                 }
             }
