@@ -187,7 +187,7 @@ namespace bridaNia.Views
 
             var request = new DtoLoginRequest
             {
-                Email = entryLoginEmail.Text.ToLower(),
+                Email = entryLoginEmail.Text?.ToLower(),
                 Pwd = entryLoginPassword.Text,
                 LoginType = LoginType.Doctor
             };
@@ -239,7 +239,7 @@ namespace bridaNia.Views
             var apiService = RestService.For<IRefitApi>(Constants.ApiUrl);
 
             User user = new User();
-            user.Email = entryRegistrationEmail.Text.ToLower();
+            user.Email = entryRegistrationEmail.Text?.ToLower();
             user.Name = entryRegistrationName.Text;
             user.Surname = entryRegistrationSurname.Text;
             user.Pwd = entryRegistrationPassword.Text;
@@ -295,6 +295,12 @@ namespace bridaNia.Views
                 var content = apiex.Content;
 
                 busyindicator.Title = content;
+                await Task.Delay(2000);
+                busyindicator.IsBusy = false;
+            }
+            catch (Exception)
+            {
+                busyindicator.Title = "An error occurred, please try again";
                 await Task.Delay(2000);
                 busyindicator.IsBusy = false;
             }
