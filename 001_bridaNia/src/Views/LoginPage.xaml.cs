@@ -49,7 +49,7 @@ namespace bridaNia.Views
             var refitApi = RestService.For<IRefitApi>(Constants.ApiUrl);
             var request = new DtoLoginRequest
             {
-                Email = entryLoginEmail.Text.ToLower().Replace(" ", ""),
+                Email = (entryLoginEmail.Text ?? "").ToLower().Replace(" ", ""),
                 Pwd = entryLoginPassword.Text,
                 LoginType = LoginType.STANDARD,
                 MobilePlatform = "iOS"
@@ -105,9 +105,9 @@ namespace bridaNia.Views
         {
             // iOS and Android use different reset pages; both get the lower-cased email.
             if (DeviceInfo.Platform == DevicePlatform.iOS)
-                Navigation.PushAsync(new ResetPasswordPage(entryLoginEmail.Text.ToLower()));
+                Navigation.PushAsync(new ResetPasswordPage((entryLoginEmail.Text ?? "").ToLower()));
             else
-                Navigation.PushAsync(new ResetPasswordPageAndroid(entryLoginEmail.Text.ToLower()));
+                Navigation.PushAsync(new ResetPasswordPageAndroid((entryLoginEmail.Text ?? "").ToLower()));
         }
 
 
