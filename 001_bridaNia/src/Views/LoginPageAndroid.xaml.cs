@@ -28,8 +28,8 @@ namespace bridaNia.Views
             AttemptLogin();
         }
         /// <summary>
-        /// async void: exceptions from building the request, such as empty entry text, are not
-        /// caught below; only the login call and what follows are.
+        /// async void: exceptions from building the request are not caught below; only the login
+        /// call and what follows are.
         /// </summary>
         async void AttemptLogin()
         {
@@ -38,7 +38,7 @@ namespace bridaNia.Views
             var _authApi = RestService.For<IRefitApi>(Constants.ApiUrl);
             var user = new Api.Models.DtoLoginRequest()
             {
-                Email = this.entryLoginEmail.Text.ToLower().Replace(" ",""),
+                Email = (this.entryLoginEmail.Text ?? "").ToLower().Replace(" ",""),
                 Pwd = this.entryLoginPassword.Text,
                 LoginType = Api.Models.LoginType.PasswordLogin,
                 MobilePlatform = "Android"
@@ -81,7 +81,7 @@ namespace bridaNia.Views
         }
         void ForgotPassword_Button_Clicked(object sender, EventArgs e)
         {
-            Navigation.PushAsync(new ResetPasswordPageAndroid(this.entryLoginEmail.Text.ToLower()));
+            Navigation.PushAsync(new ResetPasswordPageAndroid((this.entryLoginEmail.Text ?? "").ToLower()));
         }
     }
 }
