@@ -42,7 +42,15 @@ namespace bridaNia.Views.Patient.Misc
 
         async void LoadPdf(string Url)
         {
-            var _fileStream= await DownloadPdfStream(Url);
+            Stream _fileStream;
+            try
+            {
+                _fileStream = await DownloadPdfStream(Url);
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             pdfViewerControl.LoadDocument(_fileStream);
             // The XAML title "LOADING..." stays until the document is handed to the viewer, then
