@@ -82,8 +82,15 @@ namespace bridaNia.Views.Patient.Misc
         /// </summary>
         private async void LoadPdf(string Url)
         {
-            pdfViewerControl.LoadDocument(await DownloadPdfStream(Url));
-            Title = "";
+            try
+            {
+                pdfViewerControl.LoadDocument(await DownloadPdfStream(Url));
+                Title = "";
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "The document could not be loaded.", "OK");
+            }
         }
 
         private async Task<Stream> DownloadPdfStream(string URL)
