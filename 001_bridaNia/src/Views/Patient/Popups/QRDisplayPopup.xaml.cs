@@ -102,7 +102,7 @@ namespace bridaNia.Views.Patient.Popups
             }
             catch (Exception ex)
             {
-
+                Logger.Exception(ex, "Error requesting QR");
             }
 
         }
