@@ -5,5 +5,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
 {
     public class Popup : ContentView
     {
+        // Closes the popup; nothing here shows one, so there is nothing to close.
+        public void Dismiss(object result) { }
     }
 }

@@ -195,7 +195,7 @@ namespace bridaNia.Views.Patient.Popups
             // Reached after success or after a caught exception, so the overlay is hidden and the
             // popup closed on either path.
             UserDialogs.Instance.HideLoading();
-            Navigation.PopModalAsync();
+            Dismiss(null);
 
             return azure_reference;
 
