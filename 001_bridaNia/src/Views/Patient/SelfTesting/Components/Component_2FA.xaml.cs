@@ -97,6 +97,8 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                 }
                 catch (Exception ex)
                 {
+                    lblStatus.TextColor = Color.Maroon;
+                    lblStatus.Text = "Something went wrong while verifying your number. Please try again";
 
                 }
             }            
