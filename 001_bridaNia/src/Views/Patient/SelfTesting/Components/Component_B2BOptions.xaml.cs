@@ -12,6 +12,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
     {
         private SelfTestController controller;
         private SelfTest selfTest;
+        private bool optionClickInProgress;
         
         /// <summary>
         /// The controller and self test come from the caller; the handlers change this same
@@ -33,10 +34,13 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
 
         private async void ImageButton_Biz_OnClicked(object sender, EventArgs e)
         {
+            if (optionClickInProgress)
+                return;
+            optionClickInProgress = true;
             // Every reason for testing clears SupportBarcode before its choice is recorded.
             Preferences.Set("SupportBarcode", "");
-            // Runs before any state change, so a second tap during the 50 ms animation can
-            // re-enter this handler and store and advance the test twice.
+            // Runs before any state change; a second tap during the 50 ms animation is ignored
+            // while this handler is still in progress.
             await ((ImageButton) sender).ScaleTo(0.9, 50, Easing.CubicOut);
             selfTest.PassportRequired = false;
             selfTest.Data.AppointmentType = "VenueCheckIn";
@@ -54,10 +58,14 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
             // already in preferences when the controller moves on.
             await SelfTestMethods.StoreSelftestInPreferencesAsync(selfTest);
             controller.ProgressSelfTestStage();
+            optionClickInProgress = false;
         }
         
         private async void ImageButton_Travel_OnClicked(object sender, EventArgs e)
         {
+            if (optionClickInProgress)
+                return;
+            optionClickInProgress = true;
             Preferences.Set("SupportBarcode", "");
             await ((ImageButton) sender).ScaleTo(0.9, 50, Easing.CubicOut);
             // Fit-to-fly is the only one of the three reasons that requires a passport.
@@ -73,10 +81,14 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
             }
             await SelfTestMethods.StoreSelftestInPreferencesAsync(selfTest);
             controller.ProgressSelfTestStage();
+            optionClickInProgress = false;
         }
         
         private async void ImageButton_GeneralTesting_OnClicked(object sender, EventArgs e)
         {
+            if (optionClickInProgress)
+                return;
+            optionClickInProgress = true;
             Preferences.Set("SupportBarcode", "");
             await ((ImageButton) sender).ScaleTo(0.9, 50, Easing.CubicOut);
             selfTest.PassportRequired = false;
@@ -91,6 +103,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
             }
             await SelfTestMethods.StoreSelftestInPreferencesAsync(selfTest);
             controller.ProgressSelfTestStage();
+            optionClickInProgress = false;
         }
     }
 }
