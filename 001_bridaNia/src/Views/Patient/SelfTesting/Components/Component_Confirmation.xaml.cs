@@ -58,7 +58,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
 
             await Task.Delay(100);
 
-            System.Console.WriteLine("Submitting Test:" + JsonConvert.SerializeObject(selfTest));
+            System.Console.WriteLine("Submitting Test:" + selfTest.ValidationType);
 
             // Only VideoVerification tests upload a video. The image stages run for every test
             // type.
@@ -70,13 +70,13 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                 // already marked Uploaded is not sent again.
                 if (selfTest?.VideoReview != null && selfTest.VideoReview.ReviewStatus == ReviewStatus.ReadyForUpload)
                 {
-                    FileInfo file = new FileInfo(selfTest.VideoReview.VideoUrl);
-                    // FileInfo.Length throws if the file at the path is missing, and this sits
-                    // outside the try block.
-                    long sizeInBytes = file.Length;
-
                     try
                     {
+                        FileInfo file = new FileInfo(selfTest.VideoReview.VideoUrl);
+                        // FileInfo.Length throws if the file at the path is missing, so this sits
+                        // inside the try block.
+                        long sizeInBytes = file.Length;
+
                         var url = await UploadVideo(selfTest.VideoReview.VideoUrl, sizeInBytes);
 
                         // UploadVideo returns an empty string on any exception. In that case the
@@ -218,10 +218,10 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                 selfTest.Data.PassportNumber = "";
             }
 
-            System.Console.WriteLine("Submitting Test:" + JsonConvert.SerializeObject(selfTest));
+            System.Console.WriteLine("Submitting Test:" + selfTest.ValidationType);
 
             Logger.DebugMsg(
-                "Component_Confirmation().Submitting Test:" + JsonConvert.SerializeObject(selfTest));
+                "Component_Confirmation().Submitting Test:" + selfTest.ValidationType);
             try
             {
                 // ApiService Import  - selfTest

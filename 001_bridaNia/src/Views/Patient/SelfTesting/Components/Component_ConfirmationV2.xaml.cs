@@ -63,7 +63,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
 
             await Task.Delay(100);
 
-            System.Console.WriteLine("Submitting Test:" + JsonConvert.SerializeObject(selfTest));
+            System.Console.WriteLine("Submitting Test:" + selfTest.ValidationType);
 
 
             var videoUsed = false;
@@ -78,10 +78,10 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                     // keeps its stored URL.
                     if (selfTest.VideoReview.ReviewStatus.Equals(ReviewStatus.Pending))
                     {
-                        var fileInfo = new System.IO.FileInfo(selfTest.VideoReview.VideoUrl);
-                        var fileSize = fileInfo.Length;
                         try
                         {
+                            var fileInfo = new System.IO.FileInfo(selfTest.VideoReview.VideoUrl);
+                            var fileSize = fileInfo.Length;
                             var azureVideoName = "123";
                             if (azureVideoName != "")
                             {
@@ -194,8 +194,8 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                 selfTest.Data.PassportNumber = "";
             }
 
-            System.Console.WriteLine("Submitting Test:" + JsonConvert.SerializeObject(selfTest));
-            Logger.DebugMsg($"Component_Confirmation().Submitting Test:" + JsonConvert.SerializeObject(selfTest));
+            System.Console.WriteLine("Submitting Test:" + selfTest.ValidationType);
+            Logger.DebugMsg($"Component_Confirmation().Submitting Test:" + selfTest.ValidationType);
             try
             {
                 Logger.DebugMsg($"UploadAndImportTest() {activeUser.UUID} - Submitting Import");
