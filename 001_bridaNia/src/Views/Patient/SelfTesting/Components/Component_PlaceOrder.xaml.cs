@@ -227,28 +227,27 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
         /// </summary>
         async Task<bool> CheckValidation()
         {
-            // Text is read without a null check, so an Entry that was never typed into can make
-            // this throw.
-            if(entryName.Text.Length < 1)
+            // An Entry that was never typed into has null Text, which is treated as empty.
+            if((entryName.Text ?? "").Length < 1)
             {
                 slValidation.IsVisible = true;                
                 return false;
             }
 
-            if (entrySurname.Text.Length < 1)
+            if ((entrySurname.Text ?? "").Length < 1)
             {
                 slValidation.IsVisible = true;
                 return false;
             }
 
-            if (entryEmail.Text.Length < 5 || !entryEmail.Text.Contains("@"))
+            if ((entryEmail.Text ?? "").Length < 5 || !entryEmail.Text.Contains("@"))
             {
                 slValidation.IsVisible = true;
                 return false;
             }
             if (selfTest.Location.IsHomeKitDistributionCentre)
             {
-                if (entryCity.Text.Length < 1)
+                if ((entryCity.Text ?? "").Length < 1)
                 {
                     slValidation.IsVisible = true;
                     return false;
@@ -256,19 +255,19 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
 
                 // Postcodes need at least 4 characters and phone numbers at least 7; no other
                 // format is checked.
-                if (entryPostalCode.Text.Length < 4)
+                if ((entryPostalCode.Text ?? "").Length < 4)
                 {
                     slValidation.IsVisible = true;
                     return false;
                 }
 
-                if (entryAddress1.Text.Length < 1)
+                if ((entryAddress1.Text ?? "").Length < 1)
                 {
                     slValidation.IsVisible = true;
                     return false;
                 }
 
-                if (entryPhone.Text.Length < 7)
+                if ((entryPhone.Text ?? "").Length < 7)
                 {
                     slValidation.IsVisible = true;
                     return false;
