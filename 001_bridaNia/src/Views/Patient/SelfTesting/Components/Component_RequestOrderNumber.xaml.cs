@@ -111,10 +111,12 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                 Logger.DebugMsg("ValidatingOrderResult:" + JsonConvert.SerializeObject(validationResult));
                 if (validationResult.Success == true)
                 {
-                    // The local appointment type is overwritten with the server's value before the
-                    // comparison further down. With this assignment, that comparison only fails if
-                    // a later step changes the type.
-                    selfTest.Data.AppointmentType = validationResult.Data.AppointmentType;
+                    // Only B2B takes the server's appointment type before the comparison further
+                    // down. Other testers keep the purpose they selected, so a mismatch is caught.
+                    if (selfTest.TesterType == "B2B")
+                    {
+                        selfTest.Data.AppointmentType = validationResult.Data.AppointmentType;
+                    }
                     
                     // A missing location, or one with an empty code, leaves the stored location
                     // unchanged. The code is still set from the validation result at the
