@@ -138,8 +138,6 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                                 UserDialogs.Instance.Loading();
                             }
                             MessagingCenter.Send<Object, bool>(this, "needRefresh", true);
-                            //Remove warning
-                            Settings.HasError3 = false;
                             // upload to azure storage
                             var result2 = await StorageServices.UploadImageAsync(bridaNia.Services.Consts.AzureContainerCV, Settings.CvImagePath, Settings.CvImageName);
                             // The stored full path is set only after the upload returns. It is set
@@ -148,6 +146,8 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                             Settings.CvImageFullPath = result2.NormalUri.AbsoluteUri;
                             //UPDATE ORDERS
                             await ApiServices.UpdateOrders();
+                            //Remove warning
+                            Settings.HasError3 = false;
                         }
                     }
                 }
@@ -158,6 +158,8 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
             }
             catch (Exception ex)
             {
+                UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("The submission could not be completed. Please check connection and try again.", "ERROR");
                 await ErrorHelper.LogError(ex, "Exception 766");
             }
         }
