@@ -200,25 +200,25 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
             // Minimum lengths are 9 for the phone, 3 for the postcode, 2 for the city, 4 for the
             // street and 7 for the passport. The passport check applies only when a passport is
             // required.
-            if(entryMobileNumberiOS.Text.Length<9)
+            if((entryMobileNumberiOS.Text?.Length ?? 0)<9)
             {
                 valid = false;
                 lblValidationiOS.Text = "Please supply your mobile number";
             }
-            if(entryPostalCodeiOS.Text.Length<3)
+            if((entryPostalCodeiOS.Text?.Length ?? 0)<3)
             {
                 valid = false;
                 lblValidationiOS.Text = "Please supply your postal code";
             }
             
-            if (entryCityiOS.Text.Length<2 || entryStreetiOS.Text.Length<4)
+            if ((entryCityiOS.Text?.Length ?? 0)<2 || (entryStreetiOS.Text?.Length ?? 0)<4)
             {
                 valid = false;
                 lblValidationiOS.Text = "Please complete the required details in full";
             }
             if(selfTest.PassportRequired == true)
             {
-                if (entryPassportiOS.Text.Length < 7)
+                if ((entryPassportiOS.Text?.Length ?? 0) < 7)
                 {
                     valid = false;
                     lblValidationiOS.Text = "Please supply your passport number";
