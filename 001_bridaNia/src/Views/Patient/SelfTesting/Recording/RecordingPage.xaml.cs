@@ -32,6 +32,8 @@ namespace bridaNia.Views.Patient.SelfTesting.Recording
         SelfTest selfTest;
 
         bool recordingCancellation;
+
+        bool callEnded;
         
         public RecordingPage(SelfTest _selfTest)
         {
@@ -79,6 +81,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Recording
             _OpenTok = new OpenTok(apiKeyId, apiSecret);
 
             sessionId = "";
+            callEnded = false;
             // ArchiveMode.ALWAYS makes the service archive the session without an explicit start
             // call, which is why only the archive ID is looked up at the end.
             Session session = _OpenTok.CreateSession("", MediaMode.ROUTED, ArchiveMode.ALWAYS);
@@ -92,6 +95,11 @@ namespace bridaNia.Views.Patient.SelfTesting.Recording
 
         async void OnEndCall(object sender, EventArgs e)
         {
+            if (callEnded)
+            {
+                return;
+            }
+            callEnded = true;
             
             CrossVonage.Current.EndSession();
 
@@ -106,10 +114,10 @@ namespace bridaNia.Views.Patient.SelfTesting.Recording
                 // constructor.
                 CrossVonage.Current.MessageReceived -= OnMessageReceived;
 
-                // FirstOrDefault yields null when no archive has been listed for this session, so
-                // this dereference throws; the listing asks for at most one archive (offset 0,
+                // FirstOrDefault yields null when no archive has been listed for this session, in
+                // which case no archive ID is stored; the listing asks for at most one archive (offset 0,
                 // count 1).
-                selfTest.VideoArchiveID = archives.FirstOrDefault().Id.ToString();
+                selfTest.VideoArchiveID = archives.FirstOrDefault()?.Id.ToString();
                 selfTest.VideoSessionID = this.sessionId;
 
                 // Flags the stored test for later video processing; the session ID is kept
