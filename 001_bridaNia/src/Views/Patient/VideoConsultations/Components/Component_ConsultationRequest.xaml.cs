@@ -235,6 +235,9 @@ namespace bridaNia.Views.Patient.VideoConsultations.Components
             }
             catch (Exception e)
             {
+                UserDialogs.Instance.ShowLoading("Unable to add this Doctor", MaskType.Black);
+                await Task.Delay(3000);
+                UserDialogs.Instance.HideLoading();
                 
             }
         }
