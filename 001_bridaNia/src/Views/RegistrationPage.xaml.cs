@@ -85,7 +85,7 @@ namespace bridaNia.Views
         /// <returns>Boolean indicating if fields are valid</returns>
         private async Task<bool> PassesValidation()
         {
-            if (entryRegistrationName.Text == "" || entryRegistrationSurname.Text == "")
+            if (string.IsNullOrEmpty(entryRegistrationName.Text) || string.IsNullOrEmpty(entryRegistrationSurname.Text))
             {
                 lblValidation.Text = "Enter your name and surname";
                 slValidation.IsVisible = true;
@@ -94,7 +94,7 @@ namespace bridaNia.Views
 
             // An address needs an "@", a "." and at least four characters. "a@b." passes these
             // checks; " " only fails the "@" test.
-            if (entryRegistrationEmail.Text == "" || !entryRegistrationEmail.Text.Contains("@") || !entryRegistrationEmail.Text.Contains(".") || entryRegistrationEmail.Text.Length < 4)
+            if (string.IsNullOrEmpty(entryRegistrationEmail.Text) || !entryRegistrationEmail.Text.Contains("@") || !entryRegistrationEmail.Text.Contains(".") || entryRegistrationEmail.Text.Length < 4)
             {
                 lblValidation.Text = "Your email address is required";
                 slValidation.IsVisible = true;
