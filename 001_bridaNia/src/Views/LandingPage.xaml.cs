@@ -99,7 +99,7 @@ namespace bridaNia.Views
         {
             // The "LastSelfTest" preference is cleared before both login and registration, so
             // neither screen starts with a value left from an earlier session.
-            Preferences.Clear("LastSelfTest");
+            Preferences.Remove("LastSelfTest");
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 Navigation.PushAsync(new LoginPage(_app));
@@ -113,7 +113,7 @@ namespace bridaNia.Views
         //On Click of the register Image Button, go to the Register Page.
         private void RegisterImageButton_OnClicked(object sender, EventArgs e)
         {
-            Preferences.Clear("LastSelfTest");
+            Preferences.Remove("LastSelfTest");
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 Navigation.PushAsync(new RegistrationPage(_app));

@@ -142,7 +142,7 @@ namespace bridaNia.Views
             busyindicator.IsBusy = true;
 
             // Clear the timestamp of when the last self test was performed.
-            Preferences.Clear("LastSelfTest");
+            Preferences.Remove("LastSelfTest");
 
             var api = RestService.For<IRefitApi>(Constants.ApiUrl);
             var newUser = new Api.Models.User();

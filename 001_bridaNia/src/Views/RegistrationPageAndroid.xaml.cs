@@ -140,7 +140,7 @@ namespace bridaNia.Views
             busyindicator.IsBusy = true;
 
             // Clear any LastSelfTest, in case user moved between accounts
-            Preferences.Clear("LastSelfTest");
+            Preferences.Remove("LastSelfTest");
 
             var api = RestService.For<IRefitApi>(Constants.ApiUrl);
 
