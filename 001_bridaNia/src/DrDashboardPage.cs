@@ -6,7 +6,7 @@ namespace bridaNia
 {
     public partial class DrDashboardPage : ContentPage
     {
-        private sealed partial class bb
+        private sealed partial class ConsultationCellTemplate
         {
             /// <summary>
             /// Builds one row of the completed-consultations list; every binding path below

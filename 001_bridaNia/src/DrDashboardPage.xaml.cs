@@ -37,7 +37,7 @@ namespace bridaNia
         public DrDashboardPage()
         {
             InitializeComponent();
-            lvConsultations.ItemTemplate = new DataTemplate(new bb().LoadDataTemplate);
+            lvConsultations.ItemTemplate = new DataTemplate(new ConsultationCellTemplate().LoadDataTemplate);
 
             NavigationPage.SetHasNavigationBar(this, false);
 
