@@ -285,16 +285,16 @@ namespace bridaNia
 
         private async void ShowEditProfileImagePopup()
         {
-            string theDate = "";
+            string profileUUID = "";
             bool IsMyProfile = true;
             if (_profileType == ProfileType.SubUser)
             {
                 IsMyProfile = false;
-                theDate = _selectedSubProfile?.UUID;
+                profileUUID = _selectedSubProfile?.UUID;
                 User ThisUser = UserMethods.GetCurrentUser();
                 foreach (SubProfile s in ThisUser.SubProfiles)
                 {
-                    if (s.UUID == theDate)
+                    if (s.UUID == profileUUID)
                     {
                         IsMyProfile = true;
                     }
@@ -303,7 +303,7 @@ namespace bridaNia
 
             if (IsMyProfile)
             {
-                Navigation.PushPopupAsync(new SetProfileImagePopup(true, theDate));
+                Navigation.PushPopupAsync(new SetProfileImagePopup(true, profileUUID));
             }
         }
 
