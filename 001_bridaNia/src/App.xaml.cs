@@ -69,7 +69,7 @@ namespace bridaNia
                 // forwarded.
                 foreach (var data in p.Data)
                 {
-                    if (data.Key.ToString() == "gcm.message_id")
+                    if (data.Key == "gcm.message_id")
                     {
                         if (_lastFireBaseMessageID == data.Value.ToString())
                         {
@@ -107,7 +107,7 @@ namespace bridaNia
                         {
                             foreach (var d in p.Data)
                             {
-                                if (d.Key.ToString() == "body")
+                                if (d.Key == "body")
                                 {
                                     // The id is stored before the message is sent so subscribers
                                     // can read it from StaticData when they handle it. The inner
@@ -152,7 +152,7 @@ namespace bridaNia
                             {
                                 foreach (var d in p.Data)
                                 {
-                                    if (d.Key.ToString() == "data_body")
+                                    if (d.Key == "data_body")
                                     {
                                         StaticData.AcuityAppointmentID = d.Value.ToString();
                                         Xamarin.Forms.MessagingCenter.Send<App>(this, "AcuityAppointmentUpdate");
@@ -163,7 +163,7 @@ namespace bridaNia
                             {
                                 foreach (var d in p.Data)
                                 {
-                                    if (d.Key.ToString() == "data_body")
+                                    if (d.Key == "data_body")
                                     {
                                         StaticData.TestResultID = d.Value.ToString();
                                         Xamarin.Forms.MessagingCenter.Send<App>(this, "TestResultIncoming");

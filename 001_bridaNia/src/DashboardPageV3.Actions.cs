@@ -70,7 +70,7 @@ namespace bridaNia
             // must sit exactly two levels below it, for example inside a NavigationPage.
             MessagingCenter.Subscribe<MainMenuPage>(this, "EditProfile", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 if (DeviceInfo.Platform == DevicePlatform.iOS)
                 {
                     Navigation.PushAsync(new EditProfilePage());
@@ -83,7 +83,7 @@ namespace bridaNia
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "RecordVideo", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     RecordTestVideo();
@@ -94,7 +94,7 @@ namespace bridaNia
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                    ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                     // While the self-test controller is pushed, the busy indicator is shown and
                     // the menu icon is hidden. OnAppearing makes the icon visible again when the
                     // dashboard returns.
@@ -108,7 +108,7 @@ namespace bridaNia
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "ViewDocuments", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 // The list passed here is _TestResults as it is at tap time. It is not refreshed
                 // before the push.
                 Navigation.PushAsync(new DocumentsPage(_TestResults));
@@ -116,67 +116,67 @@ namespace bridaNia
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "ViewResults", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 Navigation.PushAsync(new ResultsPage(_TestResults));
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "SelfTestTapped", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 OpenSelfTestingAsync("Configuring Self-Test");
             });
 
             // These handlers close the flyout the same way, through Parent.Parent.
             MessagingCenter.Subscribe<MainMenuPage>(this, "OrderKit", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "VerifyKit", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "Devices", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "AddEditPayment", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 Navigation.PushAsync(new CreditCardPage());
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "SickNote", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "Bookings", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
 
                 OpenBookingsWebPage();
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "Information", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
 
                 OpenInformationPage();
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "Tests2Go", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
 
                 OpenTestsToGoWebPage();
             });
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "OpenCovidServices", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 // The busy indicator is set before the async URL fetch, so it shows while the page
                 // waits.
                 busyindicatorTopRight.IsBusy = true;
@@ -185,7 +185,7 @@ namespace bridaNia
 
             MessagingCenter.Subscribe<MainMenuPage>(this, "OpenScanner", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 Navigation.PushAsync(new GatekeeperPage()
                 {
                     Title = "GATEKEEPER SCANNER"
@@ -250,7 +250,7 @@ namespace bridaNia
 
         private void imgMenu_Clicked(object sender, EventArgs e)
         {
-            ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = true;
+            ((MasterDetailPage)this.Parent.Parent).IsPresented = true;
         }
 
         private void OnStartVideo(object sender, EventArgs e)

@@ -83,14 +83,14 @@ namespace bridaNia
             {
                 // Anything other than Redeemed or NoCharge counts as unpaid, so a new or unknown
                 // status value shows as UNPAID and falls under the "unpaid" filter.
-                if ((PaymentStatus)consultation.PaymentStatus != PaymentStatus.Redeemed && (PaymentStatus)consultation.PaymentStatus != PaymentStatus.NoCharge)
+                if (consultation.PaymentStatus != PaymentStatus.Redeemed && consultation.PaymentStatus != PaymentStatus.NoCharge)
                 {
                     consultation.PaymentStatusText = "UNPAID";
-                } else if ((PaymentStatus)consultation.PaymentStatus == PaymentStatus.Redeemed)
+                } else if (consultation.PaymentStatus == PaymentStatus.Redeemed)
                 {
                     consultation.PaymentStatusText = "PAID";
 
-                } else if ((PaymentStatus)consultation.PaymentStatus == PaymentStatus.NoCharge)
+                } else if (consultation.PaymentStatus == PaymentStatus.NoCharge)
                 {
                     consultation.PaymentStatusText = "NO CHARGE";
                 }
@@ -105,7 +105,7 @@ namespace bridaNia
                 {
                     // "paid" includes NO CHARGE consults as well as redeemed ones, the exact
                     // complement of the "unpaid" test below.
-                    if ((PaymentStatus)consultation.PaymentStatus == PaymentStatus.Redeemed || (PaymentStatus)consultation.PaymentStatus == PaymentStatus.NoCharge)
+                    if (consultation.PaymentStatus == PaymentStatus.Redeemed || consultation.PaymentStatus == PaymentStatus.NoCharge)
                     {
                         filteredConsultations.Add(consultation);
                     }
@@ -113,7 +113,7 @@ namespace bridaNia
 
                 if (consultationFilter == "unpaid")
                 {
-                    if ((PaymentStatus)consultation.PaymentStatus != PaymentStatus.Redeemed && (PaymentStatus)consultation.PaymentStatus != PaymentStatus.NoCharge)
+                    if (consultation.PaymentStatus != PaymentStatus.Redeemed && consultation.PaymentStatus != PaymentStatus.NoCharge)
                     {
                         filteredConsultations.Add(consultation);
                     }
@@ -426,7 +426,7 @@ namespace bridaNia
 
             MessagingCenter.Subscribe<MainMenuPageD>(this, "SetOnlineStatus", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 if (btnOnline.IsVisible)
                     ButtonOnline_Clicked(sender, EventArgs.Empty);
                 else
@@ -435,7 +435,7 @@ namespace bridaNia
 
             MessagingCenter.Subscribe<MainMenuPageD>(this, "EditProfile", (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 if (DeviceInfo.Platform == DevicePlatform.iOS)
                 {
                     Navigation.PushAsync(new EditProfilePage());
@@ -448,7 +448,7 @@ namespace bridaNia
 
             MessagingCenter.Subscribe<MainMenuPageD>(this, "Appointment", async (sender) =>
             {
-                ((FlyoutPage)((MasterDetailPage)this.Parent.Parent)).IsPresented = false;
+                ((MasterDetailPage)this.Parent.Parent).IsPresented = false;
                 Navigation.PushAsync(new Views.AppointmentsPage(await new AcuityService().GetAllAcuityAppointmentsForUUIDAsync(await UserMethods.GetUserUUIDAsync())));
             });
         }
@@ -483,7 +483,7 @@ namespace bridaNia
             try
             {
                 // Open Drawer
-                ((FlyoutPage)(this.Parent.Parent as MasterDetailPage)).IsPresented = true;
+                (this.Parent.Parent as MasterDetailPage).IsPresented = true;
             }
             catch (Exception) { }
         }

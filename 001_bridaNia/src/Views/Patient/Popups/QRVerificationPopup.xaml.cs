@@ -60,7 +60,7 @@ namespace bridaNia.Views.Patient.Popups
                 FrameTest.BindingContext = _TestResult;
                 // A null TmpName, Result or TestType throws here, is swallowed, and leaves the
                 // remaining labels at their XAML defaults.
-                labelName.Text = _TestResult.TmpName.ToUpper().ToString();
+                labelName.Text = _TestResult.TmpName.ToUpper();
 
                 labelResult.Text = _TestResult.Result.ToUpper();
                 labelTestType.Text = _TestResult.TestType.ToUpper();

@@ -133,7 +133,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
 
                     if (selfTest.TesterType == "B2B")
                     {
-                        selfTest.Data.AppointmentType = (validationResult.Data.AppointmentType);
+                        selfTest.Data.AppointmentType = validationResult.Data.AppointmentType;
                     }
 
                     // This is checked after the server's type has been applied, so the passport
