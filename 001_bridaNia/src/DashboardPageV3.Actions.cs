@@ -411,7 +411,7 @@ namespace bridaNia
 
         private async void SetDisplayHeight()
         {
-            var DeviceInfo = DeviceDisplay.MainDisplayInfo;
+            var displayInfo = DeviceDisplay.MainDisplayInfo;
 
             // A view's Height is -1 until it has been laid out, so TopSpace can be negative on the
             // first appearance.
@@ -421,7 +421,7 @@ namespace bridaNia
             // Pixels divided by density gives device-independent units. For example, 2340 px at
             // density 3 gives 780. The middle grid is then 780 - 318 = 462 on iOS and 780 - 388 =
             // 392 elsewhere.
-            var ScreenHeight = DeviceInfo.Height / DeviceInfo.Density;
+            var ScreenHeight = displayInfo.Height / displayInfo.Density;
             Logger.DebugMsg("ScreenHeight:" + ScreenHeight.ToString());
 
             MainGrid.HeightRequest = ScreenHeight - (TopSpace + 15);

@@ -103,8 +103,8 @@ namespace bridaNia
                         }
                         else
                         {
-                            AzureProfileStorage ab = new AzureProfileStorage();
-                            await ab.DownloadProfileImageToFile(sub.Avatar, sub.UUID);
+                            AzureProfileStorage profileStorage = new AzureProfileStorage();
+                            await profileStorage.DownloadProfileImageToFile(sub.Avatar, sub.UUID);
                             sub.Avatar = pathToNewLocation;
                         }
                     }

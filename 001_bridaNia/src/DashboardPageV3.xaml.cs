@@ -674,17 +674,16 @@ namespace bridaNia
 
             try
             {
-                var readTask = new List<TestResult>();
-                readTask = await ApiService.GetTestsForUserFromDatabaseViaUUID(UUID);
+                var testResults = await ApiService.GetTestsForUserFromDatabaseViaUUID(UUID);
 
-                foreach (TestResult tr in readTask)
+                foreach (TestResult tr in testResults)
                 {
                     // Only ResultUpdatedDate is converted to local time. TestedDate, which the
                     // list is sorted by and which is displayed, keeps its own offset.
                     tr.ResultUpdatedDate = tr.ResultUpdatedDate.ToLocalTime();
                 }
 
-                var _TestResults_Ordered = readTask.OrderByDescending(x => x.TestedDate); //In terms of DateTimeOffSet... Local is fine -- worst case they see yesterdays datetime
+                var _TestResults_Ordered = testResults.OrderByDescending(x => x.TestedDate); //In terms of DateTimeOffSet... Local is fine -- worst case they see yesterdays datetime
                 // A new list is built and then assigned, replacing the old one, rather than
                 // clearing the old list in place. If the fetch fails, the previous results stay.
                 _TestResults = new List<TestResult>();

@@ -606,7 +606,7 @@ namespace bridaNia
             // must parse as an absolute URI or the Uri constructor throws.
             if (imageURL.ToLower().Contains("default") || imageURL == "")
             {
-                AvatarView avataar_ = new AvatarView
+                AvatarView avatarView = new AvatarView
                 {
 #pragma warning disable CS0612 // Type or member is obsolete
                     Text = (currentUser.Name).Substring(0, 1).ToUpper() + (currentUser.Surname).Substring(0, 1).ToUpper(),
@@ -619,16 +619,16 @@ namespace bridaNia
                     Source = "defaultavatar.png"
                 };
 
-                avataar_.Opacity = 0.1;
+                avatarView.Opacity = 0.1;
 
 
 
                 // Clearing before adding keeps exactly one avatar in GridAvatar no matter how
                 // often this runs.
                 GridAvatar.Children.Clear();
-                GridAvatar.Children.Add(avataar_);
+                GridAvatar.Children.Add(avatarView);
 
-                avataar_.Opacity = 1;
+                avatarView.Opacity = 1;
 
 
             }
@@ -644,7 +644,7 @@ namespace bridaNia
                 };
 
 
-                AvatarView avataar_ = new AvatarView
+                AvatarView avatarView = new AvatarView
                 {
 #pragma warning disable CS0612 // Type or member is obsolete
                     Text = (currentUser.Name).Substring(0, 1).ToUpper() + (currentUser.Surname).Substring(0, 1).ToUpper(),
@@ -657,14 +657,14 @@ namespace bridaNia
                     Source = imageSource
                 };
 
-                avataar_.Opacity = 0.1;
+                avatarView.Opacity = 0.1;
 
 
 
                 GridAvatar.Children.Clear();
-                GridAvatar.Children.Add(avataar_);
+                GridAvatar.Children.Add(avatarView);
 
-                avataar_.Opacity = 1;
+                avatarView.Opacity = 1;
 
             }
 

@@ -84,37 +84,37 @@ namespace bridaNia
 
         private async void InitGR()
         {
-            var SetOnlineStatus = new TapGestureRecognizer();
+            var onlineStatusTap = new TapGestureRecognizer();
             {
-                SetOnlineStatus.Tapped += (object sender, EventArgs e) =>
+                onlineStatusTap.Tapped += (object sender, EventArgs e) =>
                 {
                     MessagingCenter.Send(this, "SetOnlineStatus");
                 };
             };
-            menuStatus.GestureRecognizers.Add(SetOnlineStatus);
+            menuStatus.GestureRecognizers.Add(onlineStatusTap);
 
 
-            var EditProfil = new TapGestureRecognizer();
+            var editProfileTap = new TapGestureRecognizer();
             {
-                EditProfil.Tapped += (object sender, EventArgs e) =>
+                editProfileTap.Tapped += (object sender, EventArgs e) =>
                 {
                     MessagingCenter.Send(this, "EditProfile");
                 };
             };
-            imageProfileBackground.GestureRecognizers.Add(EditProfil);
+            imageProfileBackground.GestureRecognizers.Add(editProfileTap);
             // One recognizer is shared by the photo, the name and the hint label, so all three
             // open profile editing.
-            lblName.GestureRecognizers.Add(EditProfil);
-            lblTapToEdit.GestureRecognizers.Add(EditProfil);
+            lblName.GestureRecognizers.Add(editProfileTap);
+            lblTapToEdit.GestureRecognizers.Add(editProfileTap);
 
-            var Appointment = new TapGestureRecognizer();
+            var appointmentTap = new TapGestureRecognizer();
             {
-                Appointment.Tapped += (object sender, EventArgs e) =>
+                appointmentTap.Tapped += (object sender, EventArgs e) =>
                 {
                     MessagingCenter.Send(this, "Appointment");
                 };
             };
-            menuAppointment.GestureRecognizers.Add(Appointment);
+            menuAppointment.GestureRecognizers.Add(appointmentTap);
         }
 
         protected override void OnAppearing()

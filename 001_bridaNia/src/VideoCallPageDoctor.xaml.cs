@@ -122,12 +122,12 @@ namespace bridaNia
 
         public async void ConfigureVonageApi()
         {
-            int appId = 0; // YOUR_VONAGE_API_KEY
+            int apiKey = 0; // YOUR_VONAGE_API_KEY
 
-            CrossVonage.Current.ApiKey = appId.ToString();
-            string sessKey = "YOUR_VONAGE_API_SECRET";
+            CrossVonage.Current.ApiKey = apiKey.ToString();
+            string apiSecret = "YOUR_VONAGE_API_SECRET";
             // Create a new opentok session for our local use.
-            _OpenTok = new OpenTok(appId, sessKey);
+            _OpenTok = new OpenTok(apiKey, apiSecret);
 
             // The session is expected to exist already on the consultation; it is only joined
             // here, never created.

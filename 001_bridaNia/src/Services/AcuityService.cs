@@ -75,8 +75,7 @@ namespace bridaNia.Services
                 return null;
             }
             
-            var asa =  JsonConvert.DeserializeObject<AcuityAppointment>(res);
-            return asa;
+            return JsonConvert.DeserializeObject<AcuityAppointment>(res);
         }
     }
 }

@@ -472,15 +472,15 @@ namespace bridaNia.Services
                 try
                 {
                     tryCount++;
-                    var ApiResponse = await Api.SubmitTest(selfTest, await AuthHelper.GetAuthTokenHeader());
+                    var apiResponse = await Api.SubmitTest(selfTest, await AuthHelper.GetAuthTokenHeader());
                     // Non-200 responses are logged with the test's UUID before the switch decides
                     // to retry or give up.
-                    if(ApiResponse.StatusCode != System.Net.HttpStatusCode.OK)
-                        Logger.DebugMsg("Response during SubmitAndImportTest for " + selfTest.UUID + " - " + ApiResponse.StatusCode.ToString());
-                    switch (ApiResponse.StatusCode)
+                    if(apiResponse.StatusCode != System.Net.HttpStatusCode.OK)
+                        Logger.DebugMsg("Response during SubmitAndImportTest for " + selfTest.UUID + " - " + apiResponse.StatusCode.ToString());
+                    switch (apiResponse.StatusCode)
                     {
                         case System.Net.HttpStatusCode.OK:
-                            return ApiResponse.Content;
+                            return apiResponse.Content;
                         case System.Net.HttpStatusCode.RequestTimeout:
                             await Task.Delay(delay_on_fail);
                             continue;
@@ -1287,14 +1287,13 @@ namespace bridaNia.Services
         public static async Task<Doctor> FindDoctorViaRefCode(string refcode)
         {
             var Api = RestService.For<IRefitApi>(Constants.ApiUrl);
-            // Same attempt counter as in the other methods, under a different name.
-            int tyrCount = 0;
+            int tryCount = 0;
 
-            while(tyrCount < max_retries)
+            while(tryCount < max_retries)
             {
                 try
                 {
-                    tyrCount++;
+                    tryCount++;
                     // The reference code is upper-cased before lookup, so callers may pass it in
                     // any case. ToUpper uses the current culture. A null refcode throws and is
                     // caught, so the result is null.

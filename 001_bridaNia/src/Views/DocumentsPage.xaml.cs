@@ -42,11 +42,11 @@ namespace bridaNia.Views
                 if (lvDocuments.SelectedItem == null)
                     return;
 
-                var Select = (TestResult)lvDocuments.SelectedItem;
+                var selectedResult = (TestResult)lvDocuments.SelectedItem;
 
                 // Not awaited, so the popup push continues after the selection is cleared; its
                 // failures are caught inside ShowPdfAsync, not here.
-                ShowPdfAsync(Select.CertificateUrl);
+                ShowPdfAsync(selectedResult.CertificateUrl);
                 lvDocuments.SelectedItem = null;
             }
             catch (System.Exception ex)

@@ -98,8 +98,8 @@ namespace bridaNia.Views
                 if (ID.ToLower().Contains("scan-verify.example"))
                 {
                     Uri url = new Uri(ID);
-                    var query2 = System.Web.HttpUtility.ParseQueryString(url.Query);
-                    UDID = query2["t"];
+                    var query = System.Web.HttpUtility.ParseQueryString(url.Query);
+                    UDID = query["t"];
                 }
                 else
                 {

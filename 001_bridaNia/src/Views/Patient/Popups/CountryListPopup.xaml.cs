@@ -34,10 +34,10 @@ namespace bridaNia.Views.Patient.Popups
             if (_countries==null)
             {
                 _countries = new List<CountryModel>();
-                var regios = CountryUtils.GetCountriesByIso3166();
-                foreach (var _ in regios)
+                var regions = CountryUtils.GetCountriesByIso3166();
+                foreach (var region in regions)
                 {
-                    var countryModel = CountryUtils.GetCountryModelByName(_.EnglishName);
+                    var countryModel = CountryUtils.GetCountryModelByName(region.EnglishName);
                     _countries.Add(countryModel);
                 }
             }

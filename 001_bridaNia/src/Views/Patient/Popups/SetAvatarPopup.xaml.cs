@@ -167,11 +167,11 @@ namespace bridaNia.Views.Patient.Popups
                 {
                     // This local file is deleted only when the server update returns non-null, so
                     // the next load picks up the new avatar.
-                    var lpMedFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ua.UUID + ".png");
+                    var cachedAvatarPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ua.UUID + ".png");
 
-                    if (System.IO.File.Exists(lpMedFolder))
+                    if (System.IO.File.Exists(cachedAvatarPath))
                     {
-                        System.IO.File.Delete(lpMedFolder);
+                        System.IO.File.Delete(cachedAvatarPath);
                     }
 
                 }

@@ -213,8 +213,8 @@ namespace bridaNia.Views.Patient.Popups
                 // Only camera photos go through face detection. A picked photo goes straight to
                 // upload. If no face is found, the method returns before anything is uploaded or
                 // saved.
-                var checkICan = await MakeAnalysisRequest(profile_image);
-                if (!checkICan)
+                var faceDetected = await MakeAnalysisRequest(profile_image);
+                if (!faceDetected)
                 {
                     // The loading dialog is reused to show this message for three seconds and then
                     // hidden. There is no separate alert.
@@ -309,8 +309,8 @@ namespace bridaNia.Views.Patient.Popups
             string azure_reference = "";
             try
             {
-                AzureProfileStorage obj = new AzureProfileStorage();
-                azure_reference = await obj.UploadImage(_image);
+                AzureProfileStorage profileStorage = new AzureProfileStorage();
+                azure_reference = await profileStorage.UploadImage(_image);
             }
             catch (Exception ex)
             {

@@ -221,8 +221,8 @@ namespace bridaNia.Views.Patient.VideoConsultations
                 {
                     // If the image is not cached yet, it is downloaded under the current user's
                     // UUID, and the cache path is then used as the avatar.
-                    AzureProfileStorage _PS = new AzureProfileStorage();
-                    await _PS.DownloadProfileImageToFile(subProfile.Avatar, await GetUserUUIDAsync());
+                    AzureProfileStorage profileStorage = new AzureProfileStorage();
+                    await profileStorage.DownloadProfileImageToFile(subProfile.Avatar, await GetUserUUIDAsync());
                     subProfile.Avatar = _filePath;
                 }
             }

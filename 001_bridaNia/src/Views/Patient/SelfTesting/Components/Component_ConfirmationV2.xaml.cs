@@ -101,27 +101,27 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
             }
 
             labelUploading1.Text = "UPLOADING CONTROL IMAGE";
-            var uploadControlImageOK = await UploadControlImage(selfTest.ControlUrl);
+            var controlImageUrl = await UploadControlImage(selfTest.ControlUrl);
 
             // The upload helpers return the remote URL on success and the local file name on any
             // exception. A result that does not start with "http" therefore means failure. The
             // photo gets at most three attempts, with a 500 ms pause before each retry.
-            if (!uploadControlImageOK.ToLower().StartsWith("http"))
+            if (!controlImageUrl.ToLower().StartsWith("http"))
             {
                 await Task.Delay(500);
-                uploadControlImageOK = await UploadControlImage(selfTest.ControlUrl);
-                if (!uploadControlImageOK.ToLower().StartsWith("http"))
+                controlImageUrl = await UploadControlImage(selfTest.ControlUrl);
+                if (!controlImageUrl.ToLower().StartsWith("http"))
                 {
                     await Task.Delay(500);
-                    uploadControlImageOK = await UploadControlImage(selfTest.ControlUrl);
+                    controlImageUrl = await UploadControlImage(selfTest.ControlUrl);
                 }
             }
 
             // ControlUrl is replaced only by a real remote URL. After three failures it still
             // holds the local path, so the photo can be found again later.
-            if (uploadControlImageOK.ToLower().StartsWith("http"))
+            if (controlImageUrl.ToLower().StartsWith("http"))
             {
-                selfTest.ControlUrl = uploadControlImageOK;
+                selfTest.ControlUrl = controlImageUrl;
             }
 
 
@@ -144,23 +144,23 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
 
             labelUploading1.Text = "UPLOADING TEST IMAGE";
 
-            var uploadTestImageOK = await UploadTestImage(selfTest.Data.ImageUrl);
+            var testImageUrl = await UploadTestImage(selfTest.Data.ImageUrl);
             // Same three-attempt rule as the control image, with the same "http" prefix test for
             // success.
-            if (!uploadTestImageOK.ToLower().StartsWith("http"))
+            if (!testImageUrl.ToLower().StartsWith("http"))
             {
                 await Task.Delay(500);
-                uploadTestImageOK = await UploadTestImage(selfTest.Data.ImageUrl);
-                if (!uploadTestImageOK.ToLower().StartsWith("http"))
+                testImageUrl = await UploadTestImage(selfTest.Data.ImageUrl);
+                if (!testImageUrl.ToLower().StartsWith("http"))
                 {
                     await Task.Delay(500);
-                    uploadTestImageOK = await UploadTestImage(selfTest.Data.ImageUrl);
+                    testImageUrl = await UploadTestImage(selfTest.Data.ImageUrl);
                 }
             }
             // Same rule as the control photo: the local path stays unless a remote URL came back.
-            if (uploadTestImageOK.ToLower().StartsWith("http"))
+            if (testImageUrl.ToLower().StartsWith("http"))
             {
-                selfTest.Data.ImageUrl = uploadTestImageOK;
+                selfTest.Data.ImageUrl = testImageUrl;
             }
 
             await SelfTestMethods.StoreSelftestInPreferencesAsync(selfTest);
@@ -276,9 +276,9 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
         {
             try
             {
-                AzureSelfTestStorage apiService = new AzureSelfTestStorage();
+                AzureSelfTestStorage azureStorageService = new AzureSelfTestStorage();
                 Logger.DebugMsg("UploadTestImage(iOS):" + fileName);
-                return await apiService.UploadImage(fileName);
+                return await azureStorageService.UploadImage(fileName);
             }
             catch (Exception e)
             {
@@ -293,9 +293,9 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
         {
             try
             {
-                AzureSelfTestStorage apiService = new AzureSelfTestStorage();
+                AzureSelfTestStorage azureStorageService = new AzureSelfTestStorage();
                 Logger.DebugMsg("UploadControlImage(iOS):" + fileName);
-                return await apiService.UploadImage(fileName);
+                return await azureStorageService.UploadImage(fileName);
             }
             catch (Exception e)
             {

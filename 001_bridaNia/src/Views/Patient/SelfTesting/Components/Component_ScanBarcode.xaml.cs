@@ -45,11 +45,11 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                 string dob = string.Format("{0:yyyy-MM-dd}", selfTest.UserProfile.DateOfBirth); // "2020-12-25";
 
                 string name = selfTest.UserProfile.Name;
-                string phone = selfTest.UserProfile.Surname;
+                string surname = selfTest.UserProfile.Surname;
                 // Just the digits from the OrderNumber
                 string kitId = Regex.Replace(selfTest.Data.OrderNumber, "[^0-9.]", "");
 
-                TmManualBarcodeResponse managerResponse = await ApiService.CheckForManualBarcode(name, phone, dob, kitId);
+                TmManualBarcodeResponse managerResponse = await ApiService.CheckForManualBarcode(name, surname, dob, kitId);
                 Console.WriteLine(String.Format("Manual barcode check {0}: {1}", managerResponse.Success, managerResponse.Data));
                 // An empty Data string means no barcode was found, even when Success is true.
                 if (managerResponse.Success && managerResponse.Data != "")
