@@ -652,8 +652,7 @@ namespace bridaNia
         private async Task<Api.Models.AcuityAppointment> FetchNextAcuityAppointmentAsync()
         {
             AcuityService _AcuityService = new AcuityService();
-            AcuityAppointment result = await _AcuityService.GetNextAcuityAppointmentForUUIDAsync(await UserMethods.GetUserUUIDAsync());
-            return result;
+            return await _AcuityService.GetNextAcuityAppointmentForUUIDAsync(await UserMethods.GetUserUUIDAsync());
         }
 
         private async void ClearQR(string _URID)

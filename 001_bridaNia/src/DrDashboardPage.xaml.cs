@@ -379,9 +379,7 @@ namespace bridaNia
 
         async Task<bool> PopulateScriptsForListView()
         {
-            var response = await RestService.For<IRefitApi>(Constants.ApiUrl).GetAllScripts();
-
-            _scripts = response;
+            _scripts = await RestService.For<IRefitApi>(Constants.ApiUrl).GetAllScripts();
 
             // Only todays scripts
             var dateTime = System.DateTime.Now;

@@ -430,10 +430,7 @@ namespace bridaNia
                 // then the page stays open so the user can correct the input.
                 Logger.Exception(Ex, "UpdateSubProfile");
 
-                string messageContent;
-                messageContent = Ex.Content;
-
-                busyindicator.Title = messageContent;
+                busyindicator.Title = Ex.Content;
                 await Task.Delay(2000);
                 busyindicator.IsBusy = false;
                 return false;
@@ -491,10 +488,7 @@ namespace bridaNia
             }
             catch (Refit.ApiException Ex)
             {
-                string messageContent;
-                messageContent = Ex.Content;
-
-                busyindicator.Title = messageContent;
+                busyindicator.Title = Ex.Content;
                 await Task.Delay(2000);
                 busyindicator.IsBusy = false;
                 return false;
@@ -550,10 +544,7 @@ namespace bridaNia
             }
             catch (Refit.ApiException Ex)
             {
-                string messageContent;
-                messageContent = Ex.Content;
-
-                busyindicator.Title = messageContent;
+                busyindicator.Title = Ex.Content;
                 await Task.Delay(2000);
                 busyindicator.IsBusy = false;
                 Logger.Exception(Ex, "AttemptProfileUpdate(trc2)");

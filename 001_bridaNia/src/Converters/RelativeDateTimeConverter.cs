@@ -59,7 +59,7 @@ namespace bridaNia.Converters
             {
                 return "AN HOUR AGO";
             }
-            if (delta < 24 * HOUR)
+            if (delta < DAY)
             {
                 if (ts.Hours < 0)
                 {
@@ -72,7 +72,7 @@ namespace bridaNia.Converters
             {
                 return "YESTERDAY AT " + what.ToString("t");
             }
-            if (delta < 30 * DAY)
+            if (delta < MONTH)
             {
                 return ts.Days == 1 ? "ONE DAY AGO" : ts.Days + " DAYS AGO";
             }

@@ -163,8 +163,7 @@ namespace bridaNia.Helpers
                 DtoAppVersionUpdate packet = new DtoAppVersionUpdate();
                 packet.UUID = await UserMethods.GetUserUUIDAsync();
                 packet.AppVersion = VersionTracking.CurrentVersion;
-                bool result = await ApiService.UpdateAppVersionInDB(packet);
-                return result;
+                return await ApiService.UpdateAppVersionInDB(packet);
             }
             catch (Exception)
             {

@@ -398,8 +398,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                     selfTest.Data.DateOfTestOnLastDeparture = null;
                 }
 
-                var appVersion = VersionTracking.CurrentVersion; 
-                selfTest.AppVersion = appVersion;
+                selfTest.AppVersion = VersionTracking.CurrentVersion;
                 selfTest.mobileType = user.mobileType;
                 
                 

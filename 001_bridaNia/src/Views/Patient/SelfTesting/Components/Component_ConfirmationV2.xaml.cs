@@ -338,8 +338,7 @@ namespace bridaNia.Views.Patient.SelfTesting.Components
                     selfTest.Data.DateOfTestOnLastDeparture = null;
                 }
 
-                string currentVersion = VersionTracking.CurrentVersion;
-                selfTest.AppVersion = currentVersion;
+                selfTest.AppVersion = VersionTracking.CurrentVersion;
                 selfTest.mobileType = user.mobileType;
             }
             catch (Exception)

@@ -33,11 +33,10 @@ namespace bridaNia.Views.Patient.VideoConsultations.Components
             await Task.Delay(10);
             if (consultation.StatedReason != "")
             {
-	            var item = consultation.StatedReason;
                 // Only restores the selection if the saved text matches one of the fixed picker
                 // items exactly; otherwise SelectedItem stays unset and Continue will show the
                 // validation message.
-                reasonPicker.SelectedItem = item;
+                reasonPicker.SelectedItem = consultation.StatedReason;
             }
         }
 
