@@ -51,7 +51,7 @@ namespace bridaNia
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debug.WriteLine(ex);
+                Logger.Exception(ex, "EditProfilePage.OnAppearing");
             }
         }
 
@@ -81,7 +81,7 @@ namespace bridaNia
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debug.WriteLine(ex);
+                Logger.Exception(ex, "EditProfilePage.SwitchProfileToSubUser");
             }
         }
     }

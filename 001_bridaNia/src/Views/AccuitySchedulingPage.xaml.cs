@@ -36,8 +36,8 @@ namespace bridaNia.Views
 
             var user = UserMethods.GetCurrentUser();
             string urlVal = await SystemMethods.FetchSystemUrlAsync("acuity_url");
-            // Name and email values are URL encoded so that a space or ampersand in them
-            // does not change the query string.
+            // Values are URL encoded (here and below) so that a space, ampersand or plus sign in
+            // them does not change the query string.
             urlVal = $"{urlVal}?firstName={Uri.EscapeDataString(user.Name ?? string.Empty)}&lastName={Uri.EscapeDataString(user.Surname ?? string.Empty)}&email={Uri.EscapeDataString(user.Email ?? string.Empty)}";
 
             var acuityService = new AcuityService();
