@@ -512,7 +512,7 @@ namespace bridaNia
             await Task.Delay(10);
             try
             {
-                CheckAppStoreVersion();
+                await CheckAppStoreVersion();
             }
             catch (Exception e) { }
         }
@@ -548,7 +548,7 @@ namespace bridaNia
             }
         }
 
-        private async void CheckAppStoreVersion()
+        private async Task CheckAppStoreVersion()
         {
             // Versions are checked only when the API URL contains "prod", ignoring case.
             if (!Constants.ApiUrl.ToLower().Contains("prod"))

@@ -755,6 +755,12 @@ namespace bridaNia
             AzureScriptStorage azureUtil = new AzureScriptStorage();
 
             string scriptUrl = await azureUtil.UploadImage(path);
+            if (scriptUrl == "")
+            {
+                UserDialogs.Instance.HideLoading();
+                await DisplayAlert("Script", "The script could not be uploaded. Please try again.", "OK");
+                return;
+            }
 
             Document document = new Document();
             document.Url = scriptUrl;
@@ -804,6 +810,12 @@ namespace bridaNia
             // apart.
             AzureScriptStorage azureUtil = new AzureScriptStorage();
             string sickNoteUrl = await azureUtil.UploadImage(path);
+            if (sickNoteUrl == "")
+            {
+                UserDialogs.Instance.HideLoading();
+                await DisplayAlert("Sick Note", "The sick note could not be uploaded. Please try again.", "OK");
+                return;
+            }
 
             Document document = new Document();
             document.Url = sickNoteUrl;

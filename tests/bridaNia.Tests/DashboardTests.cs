@@ -159,6 +159,14 @@ namespace bridaNia.Tests
             Assert.StartsWith(Azurite.Url + "/devstoreaccount1/profile/", avatar);
             Assert.Equal(System.IO.File.ReadAllBytes(photo), h.Http.GetByteArrayAsync(avatar).Result);
             Assert.Equal(avatar, Named<Grid, string>(h, "GridAvatar", g => ((UriImageSource)((Xamarin.CommunityToolkit.UI.Views.AvatarView)g.Children[0]).Source).Uri.ToString()));
+            // A photo that storage does not take keeps the stored image, and the popup stays open.
+            var storage = Constants.ProfileStorageConnectionString;
+            Constants.ProfileStorageConnectionString = "";
+            Assert.Contains("# SetProfileImagePopup", h.Do("tap Update Image", "tap ButtonUpdateImage", "photo " + photo));
+            Assert.Contains("[loading] Something went wrong - please try again", h.Phone.Told);
+            Assert.Equal(avatar, User(h, me).GetProperty("avatar").GetString());
+            Constants.ProfileStorageConnectionString = storage;
+            h.Do("tap ButtonClose");
             // The sub-profile's image, from the same page.
             h.Do("tap Choose Profile", "row lvProfiles 2", "tap Update Image", "tap ButtonUpdateImage", "photo " + photo);
             var kidAvatar = User(h, kid).GetProperty("avatar").GetString();

@@ -125,6 +125,28 @@ namespace bridaNia.Tests
         }
 
         [Fact]
+        public void ATestOrOrderTheServerFailsIsSentOnce()
+        {
+            using var h = new Harness();
+            h.Start();
+            var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            port.Start();
+            var failing = new System.Net.HttpListener { Prefixes = { "http://127.0.0.1:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port + "/" } };
+            port.Stop();
+            failing.Start();
+            int requests = 0;
+            Task.Run(async () => { while (true) { var c = await failing.GetContextAsync(); requests++; c.Response.StatusCode = 500; c.Response.Close(); } });
+            Constants.ApiUrl = failing.Prefixes.Single();
+            var submitted = h.Phone.OnMain(() => Services.ApiService.SubmitAndImportTest(new Api.Models.SelfTest()));
+            var ordered = h.Phone.OnMain(() => Services.ApiService.CreateOrder(new Api.Models.CreateOrderData()));
+            for (int i = 0; i < 10 && !(submitted.IsCompleted && ordered.IsCompleted); i++) h.Do("wait 1");
+            Assert.False(submitted.Result);
+            Assert.False(ordered.Result.Success);
+            Assert.Equal(2, requests);
+            failing.Close();
+        }
+
+        [Fact]
         public void KitOrderRules()
         {
             using var h = new Harness();

@@ -244,7 +244,7 @@ namespace bridaNia.Tests
         }
 
         [Fact]
-        public void J20_NoFeePickedLeavesTheConsultationUnfinished()
+        public void J20_NoFeeOrAFailedUploadLeavesTheConsultationUnfinished()
         {
             using var h = new Harness();
             var (patient, call) = IncomingCallAnswered(h);
@@ -255,6 +255,11 @@ namespace bridaNia.Tests
             Assert.Contains("COMPLETE CONSULTATION", screen);
             Assert.Contains("[list] 0 rows", screen);
             Assert.Equal(ConsultationStatus.Completed, Get(h, patient.AccessToken, call.UCID).ConsultationStatus);
+            // A script that storage does not take is not added, and the doctor is told.
+            Constants.ScriptStorageConnectionString = "";
+            Assert.Contains("? alert: Script - The script could not be uploaded. Please try again.", h.Do("tap SCRIPT", "photo " + Photo(h)));
+            h.Do("answer");
+            Assert.Empty(Get(h, patient.AccessToken, call.UCID).Documents);
         }
     }
 }

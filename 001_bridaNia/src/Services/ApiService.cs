@@ -488,6 +488,10 @@ namespace bridaNia.Services
                             await ApiAuthenticationService.RefreshAuthenticationTokens();
                             await Task.Delay(delay_on_token_refresh);
                             continue;
+                        // Any other status may follow a request the server took; sending it again could
+                        // record it twice.
+                        default:
+                            return false;
                     }
                 }
                 catch (Exception ex)
@@ -588,6 +592,8 @@ namespace bridaNia.Services
                             await ApiAuthenticationService.RefreshAuthenticationTokens();
                             await Task.Delay(delay_on_token_refresh);
                             continue;
+                        default:
+                            return new TmQueryResult() { Success = false };
                     }
                 }
                 catch (Exception ex)
@@ -765,6 +771,8 @@ namespace bridaNia.Services
                             await ApiAuthenticationService.RefreshAuthenticationTokens();
                             await Task.Delay(delay_on_token_refresh);
                             continue;
+                        default:
+                            return false;
                     }
                 }
                 catch (Exception ex)
@@ -927,6 +935,8 @@ namespace bridaNia.Services
                             await ApiAuthenticationService.RefreshAuthenticationTokens();
                             await Task.Delay(delay_on_token_refresh);
                             continue;
+                        default:
+                            return null;
                     }
                 }
                 catch (Exception ex)
@@ -1101,6 +1111,8 @@ namespace bridaNia.Services
                             await ApiAuthenticationService.RefreshAuthenticationTokens();
                             await Task.Delay(delay_on_token_refresh);
                             continue;
+                        default:
+                            return null;
                     }
                 }
                 catch (Exception ex)

@@ -139,7 +139,8 @@ namespace bridaNia.Views.Patient.Popups
         /// <summary>
         /// Shows the loading overlay, uploads, stores the returned reference both in user settings
         /// and on the server, removes any cached local copy named by the user's UUID, persists
-        /// properties and notifies listeners. Returns an empty string if the upload throws.
+        /// properties and notifies listeners. Returns an empty string, storing nothing, if the
+        /// upload fails.
         /// </summary>
         private async Task<string> UploadImageAndSetProperties(string _image) // uploads image to azure and updates local properties
         {
@@ -152,6 +153,8 @@ namespace bridaNia.Views.Patient.Popups
                 var myStorage = new AzureProfileStorage();
 
                 azure_reference = await myStorage.UploadImage(_image);
+                if (azure_reference == "")
+                    throw new System.IO.IOException("Profile image upload failed");
 
                 await UserMethods.SetUserAvatarAsync(azure_reference);
 

@@ -240,6 +240,13 @@ namespace bridaNia.Views.Patient.Popups
 
             //upload azure
             var azure_reference = await UploadProfileImage(profile_image);
+            if (azure_reference == "")
+            {
+                UserDialogs.Instance.ShowLoading("Something went wrong - please try again");
+                await Task.Delay(2000);
+                UserDialogs.Instance.HideLoading();
+                return;
+            }
 
             // Update the user table
             await UpdateAvatarForUserRecord(azure_reference);
@@ -317,8 +324,8 @@ namespace bridaNia.Views.Patient.Popups
 
             }
 
-            // On any upload failure this returns an empty string. The caller then saves that empty
-            // value and SwitchProfileImageTo shows the initials avatar.
+            // On any upload failure this returns an empty string. The callers then keep the stored
+            // image and leave the popup open.
             return azure_reference;
         }
 
@@ -349,6 +356,13 @@ namespace bridaNia.Views.Patient.Popups
 
             //upload azure
             var azure_reference = await UploadProfileImage(profile_image);
+            if (azure_reference == "")
+            {
+                UserDialogs.Instance.ShowLoading("Something went wrong - please try again");
+                await Task.Delay(2000);
+                UserDialogs.Instance.HideLoading();
+                return;
+            }
 
             // Update the user table
             await UpdateAvatarForUserRecord(azure_reference);
