@@ -131,7 +131,7 @@ namespace bridaNia.Tests
             h.Start();
             var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             port.Start();
-            var failing = new System.Net.HttpListener { Prefixes = { "http://127.0.0.1:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port + "/" } };
+            using var failing = new System.Net.HttpListener { Prefixes = { "http://127.0.0.1:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port + "/" } };
             port.Stop();
             failing.Start();
             int requests = 0;
@@ -143,7 +143,6 @@ namespace bridaNia.Tests
             Assert.False(submitted.Result);
             Assert.False(ordered.Result.Success);
             Assert.Equal(2, requests);
-            failing.Close();
         }
 
         [Fact]
